@@ -1,0 +1,41 @@
+using UnityEngine;
+
+public class CutterAvatars : MonoBehaviour
+{
+	static public Texture2D roundingTexture(Texture texture)
+	{
+		Texture2D t = texture as Texture2D;
+		int textureSize = Mathf.Min(t.width, t.height) - 2;
+		Vector2 cutter = Vector2.zero;
+		
+		cutter.x = (Mathf.FloorToInt((t.width - textureSize)/2f));
+		cutter.y = (Mathf.FloorToInt((t.height - textureSize)/2f));
+
+		Texture2D floatTexture = new Texture2D(textureSize, textureSize, TextureFormat.ARGB32, false);
+		
+		floatTexture.SetPixels(t.GetPixels((int)cutter.x, (int)cutter.y, textureSize, textureSize));
+		floatTexture.Apply(false, false);
+
+		for(int i = 0; i < textureSize/2 + 2; ++i)
+		{
+			for(int j = 0; j < textureSize/2 + 2; ++j)
+			{
+				int x = i - textureSize/2;
+				int y = j - textureSize/2;
+				float r = Mathf.Sqrt(x*x + y*y);
+				if(r > textureSize/2f)
+				{
+					Color black = new Color(0,0,0,0);
+					floatTexture.SetPixel(i, j, black);
+					floatTexture.SetPixel(i, textureSize-j, black);
+					floatTexture.SetPixel(textureSize-i, j, black);
+					floatTexture.SetPixel(textureSize-i, textureSize-j, black);
+				}
+			}
+		}
+		
+		floatTexture.Apply(false);
+
+		return floatTexture;
+	}
+}

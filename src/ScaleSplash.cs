@@ -1,0 +1,15 @@
+/*
+ * Scales uniformly by the larger of the screen's ratios to 768 by 1024.
+ */
+using UnityEngine;
+
+public class ScaleSplash : MonoBehaviour
+{
+    private void Awake()
+    {
+        float wFactor = Screen.width / ((float) 768);
+        float hFactor = Screen.height / ((float) 1024);
+        
+        transform.localScale = Vector3.one * Mathf.Max(wFactor, hFactor);
+    }
+}
