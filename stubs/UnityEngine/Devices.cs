@@ -1,0 +1,125 @@
+// Stands in for the engine's device-side pieces: Animation (plays for a fixed simulated time), Renderer and
+// Material, GUIElement/GUIText, the Android Java bridge (AndroidJavaClass/AndroidJavaObject/AndroidJNI:
+// each call is logged and answered with a default), and the immediate-mode GUI, GUILayout, GUISkin, GUIStyle
+// and FontStyle, which are only compiled (nothing draws them).
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Animation : Behaviour
+    {
+        internal const float PlayTime = 1f;
+        float until = float.NegativeInfinity;
+        public bool isPlaying { get { return Time.time < until; } }
+        public bool Play() { until = Time.time + PlayTime; return true; }
+        public bool Play(string animation) { return Play(); }
+        public void Stop() { until = float.NegativeInfinity; }
+    }
+
+    public class Material : Object
+    {
+        public Texture mainTexture;
+        public Color color = new Color(1, 1, 1, 1);
+        public Material() { }
+        public Material(Material source) { if (source != null) { mainTexture = source.mainTexture; color = source.color; name = source.name; } }
+    }
+
+    public class Renderer : Component
+    {
+        bool on = true;
+        public bool enabled { get { return on; } set { on = value; } }
+        public Material sharedMaterial;
+        public Material material
+        {
+            get { if (sharedMaterial == null) sharedMaterial = new Material(); return sharedMaterial; }
+            set { sharedMaterial = value; }
+        }
+    }
+
+    public class GUIElement : Behaviour { }
+
+    public class GUIText : GUIElement
+    {
+        public string text = "";
+        internal override string Describe() { return text; }
+    }
+
+    public class AndroidJavaObject : IDisposable
+    {
+        protected readonly string className;
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            this.className = className;
+            if (!(this is AndroidJavaClass)) Log("new", args);
+        }
+
+        protected void Log(string what, object[] args)
+        {
+            Debug.Log("[android] " + className + "." + what + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString())) + ")");
+        }
+
+        // A Java call's answer: the type's default, or a fresh stand-in object for object results.
+        protected T Answer<T>(string what)
+        {
+            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(className + "." + what);
+            if (typeof(T) == typeof(string)) return (T)(object)"";
+            return default(T);
+        }
+
+        public void Call(string methodName, params object[] args) { Log(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Answer<T>(methodName); }
+        public void CallStatic(string methodName, params object[] args) { Log(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { Log(methodName, args); return Answer<T>(methodName); }
+        public T Get<T>(string fieldName) { Log("get " + fieldName, null); return Answer<T>(fieldName); }
+        public T GetStatic<T>(string fieldName) { Log("get " + fieldName, null); return Answer<T>(fieldName); }
+        public void Set<T>(string fieldName, T val) { Log("set " + fieldName, new object[] { val }); }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { Log("class", null); }
+    }
+
+    public static class AndroidJNI
+    {
+        public static int AttachCurrentThread() { Debug.Log("[android] AndroidJNI.AttachCurrentThread()"); return 0; }
+        public static int DetachCurrentThread() { Debug.Log("[android] AndroidJNI.DetachCurrentThread()"); return 0; }
+    }
+
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+
+    public class GUIStyle
+    {
+        public int fontSize;
+        public FontStyle fontStyle;
+    }
+
+    public class GUISkin
+    {
+        public GUIStyle button = new GUIStyle();
+        public GUIStyle label = new GUIStyle();
+    }
+
+    public sealed class GUILayoutOption
+    {
+        internal readonly float value;
+        internal GUILayoutOption(float value) { this.value = value; }
+    }
+
+    public static class GUI
+    {
+        public static GUISkin skin = new GUISkin();
+    }
+
+    public static class GUILayout
+    {
+        // Nothing is drawn, so no button is ever pressed.
+        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        public static void Label(string text, params GUILayoutOption[] options) { }
+        public static GUILayoutOption Height(float height) { return new GUILayoutOption(height); }
+        public static GUILayoutOption Width(float width) { return new GUILayoutOption(width); }
+    }
+}

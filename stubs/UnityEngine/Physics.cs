@@ -1,0 +1,216 @@
+// Stands in for the engine's physics: Collider, SphereCollider, BoxCollider, Rigidbody, Physics
+// (fixed-step integration, trigger messages, Raycast/SphereCast), RaycastHit and LayerMask.
+// Shapes are axis-aligned and scaled by their transform's lossyScale (rotation is not taken into account).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct LayerMask
+    {
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
+                                           "Walls", "Roof", "Bubble", "MovingBubble", "Floor" };
+        public int value;
+        public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
+        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] ?? "" : ""; }
+        public static implicit operator int(LayerMask m) { return m.value; }
+        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point;
+        public Vector3 normal;
+        public float distance;
+        public Collider collider;
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+    }
+
+    public abstract class Collider : Component
+    {
+        static int nextId;
+        internal readonly int id = ++nextId;
+        bool on = true;
+        public bool enabled { get { return on; } set { on = value; } }
+        public bool isTrigger;
+        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+
+        internal bool Live { get { return on && this != null && gameObject.activeInHierarchy; } }
+        internal Vector3 Scale(Vector3 v)
+        {
+            Vector3 s = transform.lossyScale;
+            return new Vector3(v.x * Math.Abs(s.x), v.y * Math.Abs(s.y), v.z * Math.Abs(s.z));
+        }
+        internal abstract Vector3 WorldCenter { get; }
+        // Closest point of the shape to p (p itself when inside).
+        internal abstract Vector3 Closest(Vector3 p);
+        // Distance along dir (unit) at which a sphere of radius r from origin first touches the shape; <0 if never or already touching.
+        internal abstract float Cast(Vector3 origin, Vector3 dir, float r);
+
+        public Vector3 ClosestPointOnBounds(Vector3 position)
+        {
+            Vector3 c = WorldCenter, h = Extents;
+            return new Vector3(Clamp(position.x, c.x - h.x, c.x + h.x), Clamp(position.y, c.y - h.y, c.y + h.y), Clamp(position.z, c.z - h.z, c.z + h.z));
+        }
+        internal abstract Vector3 Extents { get; }
+        internal static float Clamp(float v, float a, float b) { return v < a ? a : v > b ? b : v; }
+
+        internal bool Overlaps(Collider o)
+        {
+            var s = o as SphereCollider;
+            if (s != null) return Physics.Dist(Closest(s.WorldCenter), s.WorldCenter) < s.WorldRadius;
+            s = this as SphereCollider;
+            if (s != null) return Physics.Dist(o.Closest(s.WorldCenter), s.WorldCenter) < s.WorldRadius;
+            Vector3 a = WorldCenter, b = o.WorldCenter, ha = Extents, hb = o.Extents;
+            return Math.Abs(a.x - b.x) < ha.x + hb.x && Math.Abs(a.y - b.y) < ha.y + hb.y && Math.Abs(a.z - b.z) < ha.z + hb.z;
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override Vector3 WorldCenter { get { return transform.position + Scale(center); } }
+        internal float WorldRadius
+        {
+            get { Vector3 s = Scale(new Vector3(1, 1, 1)); return radius * Math.Max(s.x, Math.Max(s.y, s.z)); }
+        }
+        internal override Vector3 Extents { get { float r = WorldRadius; return new Vector3(r, r, r); } }
+        internal override Vector3 Closest(Vector3 p)
+        {
+            Vector3 c = WorldCenter, d = p - c;
+            float l = Physics.Len(d), r = WorldRadius;
+            return l <= r ? p : c + d * (r / l);
+        }
+        internal override float Cast(Vector3 o, Vector3 dir, float r)
+        {
+            Vector3 m = o - WorldCenter;
+            float R = WorldRadius + r, b = Physics.Dot(m, dir), c = Physics.Dot(m, m) - R * R;
+            if (c <= 0) return -1;
+            float disc = b * b - c;
+            if (disc < 0 || b > 0) return -1;
+            return -b - (float)Math.Sqrt(disc);
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = new Vector3(1, 1, 1);
+        internal override Vector3 WorldCenter { get { return transform.position + Scale(center); } }
+        internal override Vector3 Extents { get { return Scale(size) * 0.5f; } }
+        internal override Vector3 Closest(Vector3 p) { return ClosestPointOnBounds(p); }
+        internal override float Cast(Vector3 o, Vector3 dir, float r)
+        {
+            // slab test against the box grown by r (corners treated as square: a small overestimate)
+            Vector3 c = WorldCenter, h = Extents;
+            float[] oc = { o.x - c.x, o.y - c.y, o.z - c.z }, d = { dir.x, dir.y, dir.z }, e = { h.x + r, h.y + r, h.z + r };
+            float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-7f) { if (Math.Abs(oc[i]) >= e[i]) return -1; continue; }
+                float t1 = (-e[i] - oc[i]) / d[i], t2 = (e[i] - oc[i]) / d[i];
+                tin = Math.Max(tin, Math.Min(t1, t2)); tout = Math.Min(tout, Math.Max(t1, t2));
+            }
+            return tin > 0 && tin <= tout ? tin : -1;
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity;
+        public bool useGravity = true;
+        public bool isKinematic;
+        public float mass = 1f;
+        internal bool moving;
+        internal Vector3 moveTo;
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public void AddForce(Vector3 force) { velocity += force * (Time.fixedDeltaTime / mass); }
+        public void MovePosition(Vector3 p) { moveTo = p; moving = true; }
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        static HashSet<long> touching = new HashSet<long>();
+
+        internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+        internal static float Len(Vector3 a) { return (float)Math.Sqrt(Dot(a, a)); }
+        internal static float Dist(Vector3 a, Vector3 b) { return Len(a - b); }
+        internal static Vector3 Norm(Vector3 a) { float l = Len(a); return l > 1e-9f ? a / l : new Vector3(0, 0, 0); }
+
+        static List<Collider> Live()
+        {
+            var list = new List<Collider>();
+            foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+            {
+                var c = o as Collider;
+                if (c != null && c.Live) list.Add(c);
+            }
+            return list;
+        }
+
+        // One fixed step: move the bodies, then report pairs that began to overlap with a trigger among them.
+        internal static void Simulate(float dt)
+        {
+            foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
+            {
+                var b = o as Rigidbody;
+                if (b == null || !b.gameObject.activeInHierarchy) continue;
+                if (b.moving) { b.moving = false; b.position = b.moveTo; }
+                if (b.isKinematic) continue;
+                if (b.useGravity) b.velocity += gravity * dt;
+                b.position = b.position + b.velocity * dt;
+            }
+            var cs = Live();
+            var now = new HashSet<long>();
+            var enter = new List<Collider[]>();
+            for (int i = 0; i < cs.Count; i++)
+                for (int j = i + 1; j < cs.Count; j++)
+                {
+                    Collider a = cs[i], b = cs[j];
+                    if (!(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject) continue;
+                    if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
+                    if (!a.Overlaps(b)) continue;
+                    long key = a.id < b.id ? ((long)a.id << 32) | (uint)b.id : ((long)b.id << 32) | (uint)a.id;
+                    now.Add(key);
+                    if (!touching.Contains(key)) enter.Add(new[] { a, b });
+                }
+            touching = now;
+            foreach (var p in enter)
+            {
+                if (p[0].Live && p[1].Live) p[0].gameObject.SendMessage("OnTriggerEnter", p[1], SendMessageOptions.DontRequireReceiver);
+                if (p[0].Live && p[1].Live) p[1].gameObject.SendMessage("OnTriggerEnter", p[0], SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            return SphereCast(ray.origin, 0f, ray.direction, out hitInfo, distance, layerMask);
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            return SphereCast(origin, 0f, direction, out hitInfo, distance, layerMask);
+        }
+
+        // Colliders that already touch the sphere at its start are not reported (as the engine does).
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            hitInfo = new RaycastHit();
+            Vector3 dir = Norm(direction);
+            float best = float.MaxValue;
+            foreach (var c in Live())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                float t = c.Cast(origin, dir, radius);
+                if (t < 0 || t > distance || t >= best) continue;
+                best = t;
+                Vector3 at = origin + dir * t, p = c.Closest(at);
+                hitInfo.collider = c; hitInfo.distance = t; hitInfo.point = p; hitInfo.normal = Norm(at - p);
+            }
+            return hitInfo.collider != null;
+        }
+    }
+}

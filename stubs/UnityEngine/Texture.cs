@@ -1,0 +1,110 @@
+// Stands in for the engine's Texture and Texture2D: a pixel array (row 0 at the bottom, as the engine has it),
+// PNG/JPEG decoding with StbImageSharp and PNG encoding with StbImageWriteSharp.
+using System;
+using System.IO;
+using StbImageSharp;
+using StbImageWriteSharp;
+
+namespace UnityEngine
+{
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public class Texture : Object
+    {
+        protected int w, h;
+        public virtual int width { get { return w; } }
+        public virtual int height { get { return h; } }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color[] px;
+        public TextureFormat format { get; private set; }
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            this.format = format;
+            Resize(width, height);
+        }
+
+        public bool Resize(int width, int height)
+        {
+            w = Math.Max(0, width); h = Math.Max(0, height);
+            px = new Color[w * h];
+            for (int i = 0; i < px.Length; i++) px[i] = new Color(1, 1, 1, 1);
+            return true;
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            x = Math.Min(Math.Max(x, 0), w - 1); y = Math.Min(Math.Max(y, 0), h - 1);
+            return px[y * w + x];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < w && y < h) px[y * w + x] = color;
+        }
+
+        public Color[] GetPixels() { return GetPixels(0, 0, w, h); }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > w || y + blockHeight > h)
+                throw new ArgumentException("Texture2D.GetPixels: block out of bounds");
+            var r = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                Array.Copy(px, (y + j) * w + x, r, j * blockWidth, blockWidth);
+            return r;
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors == null || colors.Length < px.Length) throw new ArgumentException("Texture2D.SetPixels: array size mismatch");
+            Array.Copy(colors, px, px.Length);
+        }
+
+        // Pixels live in memory only, so there is nothing to upload.
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length == 0) return false;
+            ImageResult img;
+            try { img = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
+            catch (Exception) { return false; }
+            if (img == null) return false;
+            Resize(img.Width, img.Height);
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    int s = ((h - 1 - y) * w + x) * 4;
+                    px[y * w + x] = new Color(img.Data[s] / 255f, img.Data[s + 1] / 255f, img.Data[s + 2] / 255f, img.Data[s + 3] / 255f);
+                }
+            return true;
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            var raw = new byte[w * h * 4];
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    Color c = px[y * w + x];
+                    int d = ((h - 1 - y) * w + x) * 4;
+                    raw[d] = B(c.r); raw[d + 1] = B(c.g); raw[d + 2] = B(c.b); raw[d + 3] = B(c.a);
+                }
+            using (var ms = new MemoryStream())
+            {
+                new ImageWriter().WritePng(raw, w, h, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+                return ms.ToArray();
+            }
+        }
+
+        static byte B(float v) { return (byte)Math.Round(Math.Min(Math.Max(v, 0f), 1f) * 255f); }
+    }
+}

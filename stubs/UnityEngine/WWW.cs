@@ -1,0 +1,109 @@
+// Stands in for the engine's WWW: a real HTTP request (GET, or POST when data is given, with headers)
+// through HttpClient. HTTP_PROXY (read when the request starts) points it at a proxy such as the stand-in server.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : IDisposable
+    {
+        static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
+        volatile bool done;
+        string err;
+        byte[] data = new byte[0];
+
+        public string url { get; private set; }
+        public bool isDone { get { return done; } }
+        public float progress { get { return done ? 1f : 0f; } }
+        public string error { get { return done ? err : null; } }
+        public byte[] bytes { get { return done ? data : new byte[0]; } }
+        public string text { get { return Encoding.UTF8.GetString(bytes); } }
+        public Dictionary<string, string> responseHeaders { get; private set; }
+
+        public Texture2D texture
+        {
+            get
+            {
+                var t = new Texture2D(2, 2);
+                t.LoadImage(bytes);
+                return t;
+            }
+        }
+
+        public WWW(string url) : this(url, null, null) { }
+        public WWW(string url, byte[] postData) : this(url, postData, null) { }
+
+        public WWW(string url, byte[] postData, Hashtable headers)
+        {
+            this.url = url;
+            responseHeaders = new Dictionary<string, string>();
+            HttpRequestMessage req;
+            try
+            {
+                req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+                if (postData != null) req.Content = new ByteArrayContent(postData);
+                if (headers != null)
+                    foreach (DictionaryEntry h in headers)
+                    {
+                        string k = h.Key.ToString(), v = h.Value == null ? "" : h.Value.ToString();
+                        if (!req.Headers.TryAddWithoutValidation(k, v) && req.Content != null)
+                        {
+                            req.Content.Headers.Remove(k);
+                            req.Content.Headers.TryAddWithoutValidation(k, v);
+                        }
+                    }
+            }
+            catch (Exception e)
+            {
+                err = e.Message; done = true;
+                return;
+            }
+            Task.Run(() => Send(req));
+        }
+
+        async Task Send(HttpRequestMessage req)
+        {
+            try
+            {
+                using (var resp = await Client().SendAsync(req))
+                {
+                    data = await resp.Content.ReadAsByteArrayAsync();
+                    foreach (var h in resp.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+                    foreach (var h in resp.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+                    if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+                }
+            }
+            catch (Exception e)
+            {
+                err = e.InnerException != null ? e.InnerException.Message : e.Message;
+                if (string.IsNullOrEmpty(err)) err = "request failed";
+            }
+            done = true;
+        }
+
+        static HttpClient Client()
+        {
+            string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY") ?? Environment.GetEnvironmentVariable("http_proxy") ?? "";
+            lock (clients)
+            {
+                HttpClient c;
+                if (!clients.TryGetValue(proxy, out c))
+                {
+                    var h = new HttpClientHandler();
+                    h.UseProxy = proxy != "";
+                    if (h.UseProxy) h.Proxy = new WebProxy(proxy) { BypassProxyOnLocal = false };
+                    c = new HttpClient(h) { Timeout = TimeSpan.FromSeconds(30) };
+                    clients[proxy] = c;
+                }
+                return c;
+            }
+        }
+
+        public void Dispose() { }
+    }
+}
