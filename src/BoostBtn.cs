@@ -70,7 +70,7 @@ public class BoostBtn : MonoBehaviour
 		if (transform.name == "boost_1") {
 			if (_curBoostInfo != null) {
 				switch (_curBoostInfo.currency) {
-				case CurrencyType.BANAN:
+				case BoostInfo.CurrencyType.Bananas:
 					sprite_currency.spriteName = "banan";
 					break;
 				default:
@@ -99,7 +99,7 @@ public class BoostBtn : MonoBehaviour
 		if (transform.name == "boost_2") {
 			if (_curBoostInfo != null) {
 				switch (_curBoostInfo.currency) {
-				case CurrencyType.BANAN:
+				case BoostInfo.CurrencyType.Bananas:
 					sprite_currency.spriteName = "banan";
 					break;
 				default:
@@ -126,7 +126,7 @@ public class BoostBtn : MonoBehaviour
 		if (transform.name == "boost_3") {
 			if (_curBoostInfo != null) {
 				switch (_curBoostInfo.currency) {
-				case CurrencyType.BANAN:
+				case BoostInfo.CurrencyType.Bananas:
 					sprite_currency.spriteName = "banan";
 					break;
 				default:

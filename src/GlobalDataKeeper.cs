@@ -419,7 +419,7 @@ public class GlobalDataKeeper : MonoBehaviour {
 			GoalInfo goal = curLevel.staticInfo.goal;
 			string completedKey = string.Format("Level_{0}_goalIsCompleted", i);
 			goal.isCompleted = PlayerPrefs.GetInt(completedKey, 0)==1;
-			if (goal.type != GoalInfo.GoalType.None) {
+			if (goal.type != GoalInfo.Type.None) {
 				curNonCompletedGoals.Add(goal);
 			}
 			levels.Add(curLevel);

@@ -43,7 +43,7 @@ public class Wheel : MonoBehaviour {
         } else if (GlobalDataKeeper.runtime.selectedLevel.num <= 9) {
             boosts.RemoveAll(a => a.type != BoostInfo.Type.B_LONG_LINE);
         } else if (GlobalDataKeeper.runtime.selectedLevel.num == 10) {
-            boosts.RemoveAll(a => a.type != BoostInfo.Type.B_COLOR_BOMB && a.type != BoostInfo.Type.B_DOUBLE_SCORE);
+            boosts.RemoveAll(a => a.type != BoostInfo.Type.B_BOMB_BUBBLE && a.type != BoostInfo.Type.B_DOUBLE_SCORE);
         }
 
         boosts.RemoveAll(a => a.type == BoostInfo.Type.B_RAINBOW_BUBBLE);
@@ -74,7 +74,7 @@ public class Wheel : MonoBehaviour {
             BoostInfo tmp;
             int cnt = boosts.Count;
             for(int i = 0; i < cnt; i++) {
-                if (boosts[i].type == BoostInfo.Type.B_COLOR_BOMB) {
+                if (boosts[i].type == BoostInfo.Type.B_BOMB_BUBBLE) {
                     tmp = boosts[i];
                     boosts[i] = boosts[0];
                     boosts[0] = tmp;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.daltarix.madagascar.flurry;
-using com.daltarix.madagascar.languages;
 
 namespace com.daltarix.madagascar.tapjoy
 {
