@@ -1,7 +1,7 @@
 // Stands in for the engine's device-side pieces: Animation (plays for a fixed simulated time), Renderer and
 // Material, GUIElement/GUIText, the Android Java bridge (AndroidJavaClass/AndroidJavaObject/AndroidJNI:
 // each call is logged and answered with a default), and the immediate-mode GUI, GUILayout, GUISkin, GUIStyle
-// and FontStyle, which are only compiled (nothing draws them).
+// (FontStyle is in Values.cs), which are only compiled (nothing draws them).
 using System;
 using System.Linq;
 
@@ -88,8 +88,6 @@ namespace UnityEngine
         public static int AttachCurrentThread() { Debug.Log("[android] AndroidJNI.AttachCurrentThread()"); return 0; }
         public static int DetachCurrentThread() { Debug.Log("[android] AndroidJNI.DetachCurrentThread()"); return 0; }
     }
-
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
     public class GUIStyle
     {
