@@ -125,7 +125,8 @@ namespace UnityEngine
         public float mass = 1f;
         internal bool moving;
         internal Vector3 moveTo;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        // Setting the position teleports the body and drops a move still pending from MovePosition.
+        public Vector3 position { get { return transform.position; } set { moving = false; transform.position = value; } }
         public void AddForce(Vector3 force) { velocity += force * (Time.fixedDeltaTime / mass); }
         public void MovePosition(Vector3 p) { moveTo = p; moving = true; }
     }
@@ -158,7 +159,7 @@ namespace UnityEngine
             {
                 var b = o as Rigidbody;
                 if (b == null || !b.gameObject.activeInHierarchy) continue;
-                if (b.moving) { b.moving = false; b.position = b.moveTo; }
+                if (b.moving) b.position = b.moveTo;
                 if (b.isKinematic) continue;
                 if (b.useGravity) b.velocity += gravity * dt;
                 b.position = b.position + b.velocity * dt;
