@@ -89,7 +89,7 @@ namespace UnityEngine
                 try { a(); } catch (Exception e) { Debug.LogException(e); }
             WaitForHttp();
             Time.frameCount++;
-            Time.time += FrameStep;
+            Time.time = (float)(Time.frameCount * (double)FrameStep);
             StartPending();
             Time.deltaTime = Time.fixedDeltaTime;
             while (Engine.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
