@@ -66,7 +66,7 @@ public class WinGame : BaseWindow
     void btnPauseClick(BaseButton btn)
     {
         if (GameController.runtime.tutorialShowed && MenuController.runtime.GetComponentInChildren<Tutorial>() == null)
-            MenuController.runtime.OpenWindow(MenuController.Window.winPause);
+            MenuController.runtime.OpenWindow(MenuController.Window.winPause, true);
     }
 
     void Update()

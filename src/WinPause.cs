@@ -43,7 +43,7 @@ public class WinPause : BaseWindow
 
 	void btnSettingsClick(BaseButton btn)
 	{
-		MenuController.runtime.OpenWindow(MenuController.Window.winSettings);
+		MenuController.runtime.OpenWindow(MenuController.Window.winSettings, true);
 	}
 
 	void Update()
