@@ -15,18 +15,14 @@ namespace UnityEngine
         Transform _transform;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-        internal GameObject(string name, bool register)
+        public GameObject(string name, params Type[] types)
         {
             this.name = name;
             _transform = new Transform();
             _transform.go = this;
             components.Add(_transform);
-            Engine.Register(this);
+            Engine.roots.Add(this);
+            foreach (Type t in types) AddComponent(t);
         }
 
         public Transform transform => _transform;

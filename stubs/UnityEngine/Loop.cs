@@ -20,8 +20,6 @@ namespace UnityEngine
 
         internal sealed class Invocation { internal MonoBehaviour owner; internal string method; internal float at, repeat; }
 
-        internal static void Register(GameObject go) { roots.Add(go); }
-
         // Every object in hierarchy order (roots in creation order, children depth first).
         internal static IEnumerable<GameObject> Tree(GameObject top)
         {
@@ -93,10 +91,10 @@ namespace UnityEngine
         internal static bool Has(Component c, string name) => Methods(c.GetType(), name).Length > 0;
 
         // Calls a method by name with 0 or 1 arguments; false when the component has none that fits.
-        internal static bool Send(Component c, string name, object arg)
+        internal static bool Send(Component c, string name, object arg, bool noArgument = false)
         {
             MethodInfo m = FindMethod(c.GetType(), name, arg);
-            if (m == null) return false;
+            if (m == null || noArgument && m.GetParameters().Length > 0) return false;
             ParameterInfo[] ps = m.GetParameters();
             object[] args = ps.Length == 0 ? null : new[] { arg ?? (ps[0].HasDefaultValue ? ps[0].DefaultValue : null) };
             object result = null;
@@ -105,7 +103,8 @@ namespace UnityEngine
             if (result is IEnumerator routine && c is MonoBehaviour mb && !mb.destroyed) mb.StartCoroutine(routine, null);
             return true;
         }
-        static void Message(Component c, string name) { if (!c.destroyed) Send(c, name, null); }
+        // A life-cycle message: only a method without parameters takes it.
+        internal static void Message(Component c, string name) { if (!c.destroyed) Send(c, name, null, true); }
 
         // ---- life cycle ----
         internal static void Sync(Component c)

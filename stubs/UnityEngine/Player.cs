@@ -49,7 +49,10 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject r in Engine.roots.ToArray()) Engine.DestroyNow(r);
+            // OnDestroy code may make new objects (singletons): destroy until nothing is left
+            for (int round = 0; round < 5 && Engine.roots.Count > 0; round++)
+                foreach (GameObject r in Engine.roots.ToArray()) Engine.DestroyNow(r);
+            foreach (GameObject g in Engine.AllObjects()) g.destroyed = true;
             Engine.roots.Clear();
             Engine.pendingDestroy.Clear();
             Engine.coroutines.Clear();
@@ -105,7 +108,7 @@ namespace UnityEngine
             {
                 if (!Engine.invokes.Contains(inv)) continue;
                 if (inv.repeat > 0) inv.at += inv.repeat; else Engine.invokes.Remove(inv);
-                if (!Object.Dead(inv.owner) && !Engine.Send(inv.owner, inv.method, null))
+                if (!Object.Dead(inv.owner) && !Engine.Send(inv.owner, inv.method, null, true))
                     Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
             }
             foreach (Coroutine co in Engine.coroutines.ToList()) if (co.Ready) co.Step();
@@ -125,7 +128,7 @@ namespace UnityEngine
         static void Each(string message)
         {
             foreach (Component c in Running().ToList())
-                if (c.started && c.isOn && !c.destroyed) Engine.Send(c, message, null);
+                if (c.started && c.isOn && !c.destroyed) Engine.Message(c, message);
         }
         static void StartPending()
         {
@@ -134,7 +137,7 @@ namespace UnityEngine
                 var fresh = Running().Where(c => !c.started).ToList();
                 if (fresh.Count == 0) return;
                 foreach (Component c in fresh)
-                    if (!c.started && c.isOn && !c.destroyed) { c.started = true; Engine.Send(c, "Start", null); }
+                    if (!c.started && c.isOn && !c.destroyed) { c.started = true; Engine.Message(c, "Start"); }
             }
         }
 
@@ -190,7 +193,7 @@ namespace UnityEngine
         static void SendToAll(string message, object arg)
         {
             foreach (Component c in Engine.LiveObjects().SelectMany(g => g.components.ToArray()).ToList())
-                if (!c.destroyed) Engine.Send(c, message, arg);
+                if (!c.destroyed) Engine.Send(c, message, arg, arg == null);
         }
         internal static void SendQuit() => SendToAll("OnApplicationQuit", null);
 

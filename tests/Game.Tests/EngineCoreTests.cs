@@ -124,7 +124,7 @@ public class EngineCoreTests
         Player.Load("preloader");
         Player.Wait(1f);
         GlobalDataKeeper keeper = GlobalDataKeeper.runtime;
-        Assert.NotNull(keeper.levels);
+        Assert.NotEmpty(keeper.levels);
         keeper.bananas = 321;
         keeper.levels[2].gainedStars = 3;
         keeper.Save();
