@@ -101,7 +101,7 @@ public class WinLevelSelect : BaseWindow
         CBHandler.Instance.tryShow();
         int number = Int32.Parse(btn.name.Remove(0, 7));
         GlobalDataKeeper.runtime.selectedLevel = GlobalDataKeeper.runtime.levels[number - 1];
-        MenuController.runtime.OpenWindow(MenuController.Window.winShop);
+        MenuController.runtime.OpenWindow(MenuController.Window.winShop, true);
     }
 
     void btnGoalsClick(BaseButton btn)
