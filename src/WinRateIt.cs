@@ -10,7 +10,7 @@ public class WinRateIt : BaseWindow
 
 		if(rateItShower > 0 && rateItShower <= curLevel)
 		{
-			MenuController.runtime.OpenWindow (MenuController.Window.WinRateIt);
+			MenuController.runtime.OpenWindow (MenuController.Window.WinRateIt, true);
 		}
 	}
 
