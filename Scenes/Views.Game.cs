@@ -49,9 +49,10 @@ public static partial class Views
 
 		var anchor = UiRoot();
 		Borders(anchor);
-		var windows = Go("Windows", anchor);
+		// The windows open under the controller (WinGame looks for an open tutorial among its children).
+		var menu = Go("MenuController", anchor).AddComponent<MenuController>();
+		var windows = Go("Windows", menu.transform);
 		windows.AddComponent<UIPanel>();
-		var menu = Go("MenuController").AddComponent<MenuController>();
 		menu.parent = windows.transform;
 		menu.WindowTransform = WindowPrefabs();
 
@@ -136,7 +137,8 @@ public static partial class Views
 		return s;
 	}
 
-	// The thrower: its body is drawn in pixels (scale 0.01), the ball sits at bubblePoint.
+	// The thrower: its body is drawn in pixels (scale 0.01), the ball sits at bubblePoint. The throw
+	// lets go of the ball at frame 12 (its last), so a new ball is in hand before a short shot lands.
 	static void BuildLemur()
 	{
 		var g = Go("Lemur");
@@ -150,11 +152,11 @@ public static partial class Views
 		l.winLemur = Sprite("winLemur", body.transform, "lemur_win").gameObject;
 		l.sadLemur.SetActive(false);
 		l.winLemur.SetActive(false);
-		var th = Anim("throwLemur", body.transform, "throw_", 16, false);
+		var th = Anim("throwLemur", body.transform, "throw_", 13, false);
 		th.framesPerSecond = 20;
 		l.throwLemur = th.gameObject;
 		l.throwLemur.SetActive(false);
-		l.throwDeltas = Many(16, new Vector3(44.2f, -10.86365f, 0));
+		l.throwDeltas = Many(13, new Vector3(44.2f, -10.86365f, 0));
 	}
 
 	// The bird beside the lemur: the next ball, the ball counter, swap and extra-balls buttons

@@ -70,7 +70,6 @@ public static partial class Views
 			Button("btnReplay_pause", t, "replay");
 			Button("btnSettings_pause", t, "settings");
 			Button("btnSelect_pause", t, "select");
-			Button("btnClose_pause", t, "close");
 		});
 	}
 
