@@ -23,7 +23,7 @@ public class UIWidget : MonoBehaviour
 	public void MakePixelPerfect()
 	{
 		Vector3 p = transform.localPosition;
-		transform.localPosition = new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), p.z);
+		transform.localPosition = new Vector3(Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y), p.z);
 	}
 
 	// Moves the widget so that its rectangle lies within what the camera sees (none: nothing).
