@@ -14,23 +14,23 @@ public class EngineDeviceTests
     public void RoundingTextureCutsASquareFromADecodedPngAndClearsItsCorners()
     {
         Player.Reset();
-        var source = new Texture2D(10, 8);
-        for (int y = 0; y < 8; y++)
-            for (int x = 0; x < 10; x++)
-                source.SetPixel(x, y, new Color(x * 20 / 255f, y * 20 / 255f, 1f, 1f));
+        var source = new Texture2D(20, 16);
+        for (int y = 0; y < 16; y++)
+            for (int x = 0; x < 20; x++)
+                source.SetPixel(x, y, new Color(x * 12 / 255f, y * 15 / 255f, 1f, 1f));
         var avatar = new Texture2D(64, 64);
         Assert.True(avatar.LoadImage(source.EncodeToPNG()));
 
         Texture2D round = CutterAvatars.roundingTexture(avatar);
 
-        Assert.Equal(6, round.width);
-        Assert.Equal(6, round.height);
-        foreach (var corner in new[] { (0, 0), (0, 5), (5, 0), (5, 5) })
+        Assert.Equal(14, round.width);
+        Assert.Equal(14, round.height);
+        foreach (var corner in new[] { (0, 0), (0, 13), (13, 0), (13, 13) })
             Assert.Equal(0f, round.GetPixels(corner.Item1, corner.Item2, 1, 1)[0].a);
-        Color middle = round.GetPixels(3, 3, 1, 1)[0];
+        Color middle = round.GetPixels(7, 7, 1, 1)[0];
         Assert.Equal(1f, middle.a);
-        Assert.Equal((3 + 2) * 20, (int)Math.Round(middle.r * 255));   // the square starts at x 2, y 1
-        Assert.Equal((3 + 1) * 20, (int)Math.Round(middle.g * 255));
+        Assert.Equal((7 + 3) * 12, (int)Math.Round(middle.r * 255));   // the square starts at x 3, y 1
+        Assert.Equal((7 + 1) * 15, (int)Math.Round(middle.g * 255));
     }
 
     // A one-request HTTP proxy on 127.0.0.1: returns the request it saw.
