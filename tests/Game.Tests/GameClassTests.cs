@@ -108,6 +108,7 @@ public class GameClassTests
 		Assert.Equal(1000, GlobalDataKeeper.runtime.bananas);
 		Assert.Equal(new[] { twice }, GlobalDataKeeper.runtime.selectedLevel.buyedBoosts);
 		Assert.Equal("boost1", shop.boostBtn[0].GetComponent<UISprite>().spriteName);
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
@@ -137,6 +138,7 @@ public class GameClassTests
 		Assert.Equal("46", opened.lbl_offer_count_gems.text); // 25 short: 22 is too few, 46 covers it
 		Assert.Equal(1.99f, WinOutOf.offer_price_gems);
 		Assert.NotNull(WinOutOf.buyGems);
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
@@ -161,6 +163,7 @@ public class GameClassTests
 		Player.Step();
 		Assert.Empty(menu.openedWindows);
 		Assert.True(win == null);
+		Assert.Empty(Player.Errors);
 	}
 
 	// Grid and game controller as the game scene holds them, without their own start-up.
@@ -224,6 +227,7 @@ public class GameClassTests
 		Assert.Equal(Bubble.score_dropped, GameController.runtime.gainedDropBonus);
 		Assert.Null(Object.FindObjectOfType(typeof(FallingBubble)));
 		Assert.True(ball == null);
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
@@ -253,6 +257,7 @@ public class GameClassTests
 		Assert.Equal(new[] { 0, 1, 1, 2, 2, 3, 3 }, distance);
 		Assert.False(shot.gameObject.activeSelf);
 		Assert.Equal(7 * Bubble.score_pupped, GameController.score); // six green and the shot
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
@@ -283,6 +288,7 @@ public class GameClassTests
 
 		Assert.Equal(3, GlobalDataKeeper.runtime.energy);
 		Assert.Equal("1", w.lbl_energy.text);
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
@@ -308,5 +314,6 @@ public class GameClassTests
 		lvl.buyedBoosts.Add(new BoostInfo { type = BoostInfo.Type.B_3_BUBBLE_SWAP });
 		game.switchBubble();
 		Assert.Equal(new[] { "red", "blue", "green" }, game.ballsSpriteNameQueue);
+		Assert.Empty(Player.Errors);
 	}
 }
