@@ -120,7 +120,7 @@ public class WinShop : BaseWindow
 		WinMap.runtime.touchBlock.SetActive(false);
 
 		Tutorial.curStep = 0;
-		MenuController.runtime.OpenWindow(MenuController.Window.WinTutorial);
+		MenuController.runtime.OpenWindow(MenuController.Window.WinTutorial, true);
 	}
 
 	void btnPlayClick(BaseButton btn)
