@@ -147,7 +147,7 @@ public class WinShop : BaseWindow
 		else
 		{
 			WinOutOf.outOfType = WinOutOf.OutOfType.energy;
-			MenuController.runtime.OpenWindow(MenuController.Window.WinOutOf);
+			MenuController.runtime.OpenWindow(MenuController.Window.WinOutOf, true);
 		}
 	}
 
