@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Xunit;
+using com.daltarix.madagascar.scores;
 
 public class BuildTests
 {
@@ -29,14 +30,15 @@ public class BuildTests
 	public void XmlSaverSavesAndLoadsThroughAFile()
 	{
 		string file = TempFile();
-		UserInformation user = new UserInformation { id = "7", name = "Bo", currentLevel = 3 };
+		PlayerDescription player = new PlayerDescription { id = "7", avatarUrl = "http://a/7.png", scorePoints = 300 };
 
-		XMLSaver<UserInformation>.Save(user, file);
-		UserInformation back = XMLSaver<UserInformation>.Load(file);
+		XMLSaver<PlayerDescription>.Save(player, file);
+		PlayerDescription back = XMLSaver<PlayerDescription>.Load(file);
 
 		Assert.Equal("7", back.id);
-		Assert.Equal("Bo", back.name);
-		Assert.Equal(3, back.currentLevel);
+		Assert.Equal("http://a/7.png", back.avatarUrl);
+		Assert.Equal(300, back.scorePoints);
+		Assert.Null(XMLSaver<PlayerDescription>.Load(file + ".missing"));
 		File.Delete(file);
 	}
 
