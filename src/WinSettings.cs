@@ -93,7 +93,7 @@ public class WinSettings : BaseWindow
 	void btnHelpClick(BaseButton btn)
 	{
 		Debug.Log("btnHelpClick");
-		MenuController.runtime.OpenWindow(MenuController.Window.WinEmpty);
+		MenuController.runtime.OpenWindow(MenuController.Window.WinEmpty, true);
 	}
 
 	void Update()

@@ -209,7 +209,7 @@ public class WinShop : BaseWindow
 	
 	void btnInfoClick(BaseButton btn)
 	{
-		MenuController.runtime.OpenWindow(MenuController.Window.WinEmpty);
+		MenuController.runtime.OpenWindow(MenuController.Window.WinEmpty, true);
 	}
 	
 	void OpenGoalsList()
