@@ -123,10 +123,16 @@ namespace UnityEngine
         public bool useGravity = true;
         public bool isKinematic;
         public float mass = 1f;
-        internal bool moving;
-        internal Vector3 moveTo;
-        // Setting the position teleports the body and drops a move still pending from MovePosition.
-        public Vector3 position { get { return transform.position; } set { moving = false; transform.position = value; } }
+        internal bool moving, bodySet;
+        internal Vector3 moveTo, body, mark;
+        // As the engine's: setting the position moves the body at once but its transform only at the next
+        // physics step (dropping a pending MovePosition); a transform moved after that wins.
+        bool BodyAhead { get { Vector3 t = transform.position; return bodySet && t.x == mark.x && t.y == mark.y && t.z == mark.z; } }
+        public Vector3 position
+        {
+            get { return BodyAhead ? body : transform.position; }
+            set { body = value; bodySet = true; mark = transform.position; moving = false; }
+        }
         public void AddForce(Vector3 force) { velocity += force * (Time.fixedDeltaTime / mass); }
         public void MovePosition(Vector3 p) { moveTo = p; moving = true; }
     }
@@ -159,10 +165,14 @@ namespace UnityEngine
             {
                 var b = o as Rigidbody;
                 if (b == null || !b.gameObject.activeInHierarchy) continue;
-                if (b.moving) b.position = b.moveTo;
-                if (b.isKinematic) continue;
-                if (b.useGravity) b.velocity += gravity * dt;
-                b.position = b.position + b.velocity * dt;
+                Vector3 p = b.moving ? b.moveTo : b.position;
+                b.moving = b.bodySet = false;
+                if (!b.isKinematic)
+                {
+                    if (b.useGravity) b.velocity += gravity * dt;
+                    p += b.velocity * dt;
+                }
+                b.transform.position = p;
             }
             var cs = Live();
             var now = new HashSet<long>();

@@ -1,5 +1,8 @@
 // Engine part 2 (camera, physics, web requests, textures) as the game's scripts use it.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -109,5 +112,110 @@ public class EngineDeviceTests
 
         Assert.True(failed);
         Assert.Null(answer);
+    }
+
+    // A level of the game scene, played from the preloader with no level server, once the grid stopped and "Go" went.
+    static void PlayLevel(int num)
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "engine2-tests-" + Environment.ProcessId));
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
+        closed.Stop();
+        Views.Register();
+        Player.Load("preloader");
+        Player.Wait(1f);
+        GlobalDataKeeper.runtime.selectedLevel = GlobalDataKeeper.runtime.levels[num - 1];
+        Player.Load("game");
+        for (int i = 0; i < 900 && (GameController.runtime.initialGridMoveInProgress || WinGame.runtime.sprite_Go != null); i++) Player.Step();
+        Assert.True(WinGame.runtime.sprite_Go == null, "the level did not start");
+    }
+
+    static IEnumerable<Bubble> GridBalls()
+    {
+        return CellGrid.runtime.bubbles.SelectMany(row => row).Where(b => b != null);
+    }
+
+    static float DistanceToSegment(Vector3 p, Vector3 a, Vector3 b)
+    {
+        Vector2 ab = new Vector2(b.x - a.x, b.y - a.y), ap = new Vector2(p.x - a.x, p.y - a.y);
+        float t = Mathf.Clamp01((ab.x * ap.x + ab.y * ap.y) / (ab.x * ab.x + ab.y * ab.y));
+        return new Vector2(ap.x - ab.x * t, ap.y - ab.y * t).magnitude;
+    }
+
+    static void Tap(Vector3 world)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(world);
+        Player.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", s.x, s.y));
+    }
+
+    [Fact]
+    public void AimLineBouncesOffTheLeftWallAndStopsAtTheFirstBallOnItsWay()
+    {
+        Player.Reset();
+        PlayLevel(5);
+        MovingBubble shot = GameController.runtime.curMovingBubble;
+        Vector3 from = shot.transform.position;
+
+        Tap(from + new Vector3(-3f, 1.2f, 0));
+
+        List<Vector3> path = shot.keyPositions;
+        Assert.True(path.Count >= 2, "the line did not bounce");
+        Transform wall = CellGrid.runtime.wallLeft;
+        float face = wall.position.x + wall.lossyScale.x / 2;
+        Assert.Equal(face, path[0].x, 2);
+        Assert.True(path[1].x > path[0].x && path[1].y > path[0].y);
+        GameObject first = shot.bubbleToBounce;
+        Assert.NotNull(first);
+        Assert.Equal(0.5f, Vector3.Distance(first.transform.position, path[path.Count - 1]), 2);
+        var legs = new List<Vector3> { from };
+        legs.AddRange(path);
+        foreach (Bubble ball in GridBalls())
+            for (int i = 0; i + 1 < legs.Count; i++)
+                Assert.True(ball.gameObject == first || DistanceToSegment(ball.transform.position, legs[i], legs[i + 1]) > 0.79f,
+                    "the line passes through " + ball.name);
+    }
+
+    [Fact]
+    public void ShotIsFrozenIntoTheFreeCellNextToTheBallItFliesInto()
+    {
+        Player.Reset();
+        PlayLevel(5);
+        MovingBubble shot = GameController.runtime.curMovingBubble;
+        var used = new HashSet<string>(GridBalls().Select(b => b.GetComponent<UISprite>().spriteName));
+        shot.GetComponent<UISprite>().spriteName = CellGrid.runtime.bubbleNameSprites.First(n => !used.Contains(n));
+
+        Tap(shot.transform.position + new Vector3(0, 3, 0));
+        Bubble target = shot.bubbleToBounce.GetComponent<Bubble>();
+        for (int i = 0; i < 90 && shot.GetComponent<Bubble>() == null; i++) Player.Step();
+
+        Bubble frozen = shot.GetComponent<Bubble>();
+        Assert.NotNull(frozen);
+        Assert.True(shot.GetComponent<MovingBubble>() == null);
+        Assert.Equal(LayerMask.NameToLayer("Bubble"), shot.gameObject.layer);
+        Assert.Equal(1, BubblePos.distance(frozen.posInGrid, target.posInGrid));
+        Assert.Same(frozen, CellGrid.runtime.bubbles[frozen.posInGrid.y][frozen.posInGrid.x]);
+        Assert.Equal(CellGrid.getLocalPosition(frozen.posInGrid), shot.transform.localPosition);
+    }
+
+    [Fact]
+    public void FlyingBallReversesItsSidewaysSpeedAtTheLeftWall()
+    {
+        Player.Reset();
+        PlayLevel(5);
+        MovingBubble shot = GameController.runtime.curMovingBubble;
+        shot.gameObject.layer = LayerMask.NameToLayer("MovingBubble");
+        Transform wall = CellGrid.runtime.wallLeft;
+        shot.rigidbody.position = new Vector3(wall.position.x + wall.lossyScale.x / 2 + 2f, shot.transform.position.y, 0);
+        shot.keyPositions = new List<Vector3>();
+        shot.speed = new Vector3(-20f, 2f, 0);
+        shot.enabled = true;
+
+        for (int i = 0; i < 30 && shot.speed.x < 0; i++) Player.Step();
+
+        Assert.Equal(20f, shot.speed.x);
+        float x = shot.transform.position.x;
+        Player.Step();
+        Assert.True(shot.transform.position.x > x, "the ball does not come back from the wall");
     }
 }
