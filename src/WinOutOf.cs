@@ -139,7 +139,7 @@ public class WinOutOf : BaseWindow
 			buyGems = OpenIABHandler.buyJewel;
 			offer_count_gems = purchasesInfo.gemsValues[0];
 			offer_price_gems = purchasesInfo.gemsPrices[0];
-			MenuController.runtime.OpenWindow (MenuController.Window.WinOutOf);
+			MenuController.runtime.OpenWindow (MenuController.Window.WinOutOf, true);
 			return;
 		}
 
