@@ -1,0 +1,179 @@
+// The "interface" scene (map, level select, shop and their windows) and the game's boost wheel, run
+// from the start as the program joins them: preloader -> interface, then clicks as a user types them.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class InterfaceSceneTests : IDisposable
+{
+    StringWriter output = new StringWriter();       // the player's lines and the log (ads, dialogs)
+    TextWriter error = Console.Error;
+
+    public void Dispose() { Console.SetError(error); }
+
+    // A fresh world whose saves say levels 1..level-1 are won with three stars (as WinWin saves them),
+    // started from the preloader; the level service is unreachable, so the game keeps its own levels.
+    void StartWon(int level, params (string key, int value)[] prefs)
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "views2-" + Guid.NewGuid().ToString("N")));
+        Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:9");
+        Player.Reset();
+        GlobalDataKeeper.fromLevel = GlobalDataKeeper.fromRestart = GlobalDataKeeper.newLevelOpened = false;   // a new process
+        Player.Out = output;
+        Console.SetError(output);
+        Views.Register();
+        for (int i = 0; i < level - 1; i++)
+        {
+            PlayerPrefs.SetInt("Level_" + i + "_stars", 3);
+            PlayerPrefs.SetInt("Level_" + i + "_playerHighscore", 5000);
+        }
+        PlayerPrefs.SetInt("levelToPlay", level);
+        PlayerPrefs.SetInt("lastPlayedLevel", level - 1);
+        PlayerPrefs.SetInt("firstGemsBonus", 0);                 // the first start's 20 gems were given
+        foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
+        Player.Load("preloader");
+        Player.Wait(3);
+        Assert.Equal("interface", Application.loadedLevelName);
+    }
+
+    static void Type(params string[] lines) { foreach (var l in lines) Player.Execute(l); }
+    static GameObject Obj(string name) => GameObject.Find(name);
+    static string SpriteOf(string name) => Obj(name).GetComponent<UISprite>().spriteName;
+    static string TextOf(string name) => Obj(name).GetComponent<UILabel>().text;
+    static GlobalDataKeeper Data => GlobalDataKeeper.runtime;
+    int Count(string what) => output.ToString().Split('\n').Count(l => l.Contains(what));
+
+    [Fact]
+    public void MapMovesTheLemurHeadToTheNewIslandAndZoomsIntoItsLevels()
+    {
+        StartWon(6, ("curIsland", 1));
+
+        Assert.Equal("15\\15", TextOf("btnIsland_01/stars/lbl_starsCount"));
+        Assert.Equal("current", SpriteOf("btnIsland_02"));             // the head went on to island 2
+        Assert.Equal(2, PlayerPrefs.GetInt("curIsland", 1));
+        Assert.Equal("lvl_locked", SpriteOf("btnIsland_03"));
+        Assert.Equal("5", TextOf("lbl_energy"));
+        Assert.Equal(Data.bananas.ToString(), TextOf("lbl_bananas"));
+
+        Type("click btnIsland_02", "wait 2");
+        Assert.NotNull(WinLevelSelect.runtime);
+        Assert.Equal("stars0", SpriteOf("btnLvl_06/star"));
+        Assert.False(Obj("btnLvl_07").GetComponent<BaseButton>().enabled);   // not reached yet
+
+        // each level opens the shop; every third opening shows the ad's interstitial
+        int shown = Count("interstitial shown");
+        for (int i = 0; i < 3; i++)
+        {
+            Type("click btnLvl_06", "wait 0.1");
+            Assert.NotNull(WinShop.runtime);
+            Assert.Equal(6, Data.selectedLevel.num);
+            Type("click btnClose_shop", "wait 0.1");
+            Assert.Null(WinShop.runtime);
+        }
+        Assert.Equal(shown + 1, Count("interstitial shown"));
+
+        Type("click btnZoom_out", "wait 1");
+        Assert.Null(WinLevelSelect.runtime);
+        Assert.Same(global::WinMap.runtime.transform, MenuController.runtime.openedWindows.Peek());
+    }
+
+    [Fact]
+    public void ShopSellsBoostsGivesThemBackAndPlaySpendsEnergy()
+    {
+        StartWon(12, ("curIsland", 3), ("RateItShower", 0), ("bananas", 5000));
+        Type("click btnIsland_03", "wait 2", "click btnLvl_11", "wait 0.5");
+
+        var boost = Data.selectedLevel.staticInfo.boosts.First(b => b.type == BoostInfo.Type.B_DOUBLE_SCORE);
+        Assert.Equal(boost.price.ToString(), TextOf("boost_2/price"));      // double score, in bananas
+        Type("click boost_2");
+        Assert.Equal(5000 - boost.price, Data.bananas);
+        Assert.EndsWith("-bought", SpriteOf("boost_2"));
+        Type("click boost_2");
+        Assert.Equal(5000, Data.bananas);
+
+        Data.bananas = 100;
+        Type("click boost_2", "wait 0.1");                                  // too few: the offer window
+        Assert.Equal(WinOutOf.OutOfType.bananas, WinOutOf.outOfType);
+        Assert.NotNull(Obj("WinOutOf"));
+        Type("click btnClose_outof", "wait 0.1");
+
+        Type("click btnPlay_shop", "wait 3");
+        Assert.Equal(4, Data.energy);
+        Assert.Equal("game", Application.loadedLevelName);
+        Assert.Equal(11, Data.selectedLevel.num);
+    }
+
+    [Fact]
+    public void ShopWithoutEnergyOpensTheEnergyWindowThatRefillsForGems()
+    {
+        StartWon(12, ("curIsland", 3), ("RateItShower", 0), ("energy", 0), ("gems", 30));
+        Type("click btnIsland_03", "wait 2", "click btnLvl_12", "wait 0.5", "click btnPlay_shop", "wait 0.1");
+        Assert.Equal(WinOutOf.OutOfType.energy, WinOutOf.outOfType);
+        Assert.Equal("interface", Application.loadedLevelName);
+
+        Type("click btnBuyEnergy", "wait 1");                               // the icon flies to the counter
+        Assert.Equal(5, Data.energy);
+        Assert.Equal(10, Data.gems);
+    }
+
+    [Fact]
+    public void WheelBoostBoughtInItsPopupIsApplied()
+    {
+        StartWon(12, ("curIsland", 3), ("RateItShower", 0), ("bananas", 5000), ("gems", 50));
+        Type("click btnIsland_03", "wait 2", "click btnLvl_11", "wait 0.5", "click btnPlay_shop", "wait 7");
+        Assert.Equal("game", Application.loadedLevelName);
+        var popup = WinGame.runtime.boostPopup;
+        Assert.False(popup.gameObject.activeSelf);
+
+        var boost = Wheel.runtime.elements[2].boostInfo;                     // the slot in the middle
+        Type("click Wheel", "wait 0.1");
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal(Common.getBoostDescription(boost.type), popup.lbl_Description.text);
+        Assert.Equal(boost.price.ToString(), popup.lbl_Price.text);
+
+        int money = boost.currency == BoostInfo.CurrencyType.Bananas ? Data.bananas : Data.gems;
+        Type("click btnBuy", "wait 0.1");
+        Assert.False(popup.gameObject.activeSelf);
+        Assert.Equal(money - boost.price, boost.currency == BoostInfo.CurrencyType.Bananas ? Data.bananas : Data.gems);
+        Assert.Contains(Wheel.runtime.elements, e => e.boostInfo.type == boost.type && e.sprite_bought.gameObject.activeSelf);
+
+        float before = Wheel.runtime.root.localRotation.eulerAngles.z;
+        Type("drag Wheel -10 -10", "wait 1");                               // a flick turns it by a slot
+        Assert.NotEqual(before, Wheel.runtime.root.localRotation.eulerAngles.z);
+    }
+
+    [Fact]
+    public void RateItAfterLevelEightComesBackTenLevelsLaterAndEscapeOnTheMapAsksToExit()
+    {
+        StartWon(9, ("curIsland", 2));
+        Type("click btnIsland_02", "wait 2");
+        Assert.NotNull(Obj("WinRateIt"));
+        Type("click btnClose_later", "wait 0.1");
+        Assert.Null(Obj("WinRateIt"));
+        Assert.Equal(18, PlayerPrefs.GetInt("RateItShower", 8));
+
+        Type("click btnZoom_out", "wait 1", "key escape");
+        Assert.Contains("exit", output.ToString());
+        Assert.False(Player.Execute("answer yes"));                         // the game ends
+    }
+
+    [Fact]
+    public void GoalsListShowsTheOpenGoalsAndTheChestOpensAtFiveKeys()
+    {
+        StartWon(8, ("curIsland", 2), ("availableKeys", 5), ("Level_5_goalIsCompleted", 1));
+        Type("click btnGoals_map", "wait 0.1");
+        Assert.NotNull(WinGoals.runtime);
+        var items = WinGoals.runtime.goalsList_Grid.GetComponentsInChildren<GoalsItem>();
+        Assert.Equal(Data.curNonCompletedGoals.Count, items.Length);
+        Assert.Contains(items, i => i.complete.gameObject.activeSelf);      // level 6's goal is done
+        Type("key escape", "wait 0.1");
+        Assert.Null(WinGoals.runtime);
+
+        int bananas = Data.bananas;
+        Type("click btnIsland_02", "wait 2");                               // five keys: the chest
+        Assert.Equal(bananas + 1000, Data.bananas);
+        Assert.Equal(0, Data.availableKeys);
+    }
+}
