@@ -217,7 +217,7 @@ public class WinShop : BaseWindow
 		if(WinGoals.runtime == null)
 		{
 			WinGoals.mode = WinGoals.VisualMode.GoalsList;
-			MenuController.runtime.OpenWindow(MenuController.Window.WinGoals);
+			MenuController.runtime.OpenWindow(MenuController.Window.WinGoals, true);
 		}
 	}
 
