@@ -10,8 +10,13 @@ public class InterfaceSceneTests : IDisposable
 {
     StringWriter output = new StringWriter();       // the player's lines and the log (ads, dialogs)
     TextWriter error = Console.Error;
+    string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY");
 
-    public void Dispose() { Console.SetError(error); }
+    public void Dispose()
+    {
+        Console.SetError(error);
+        Environment.SetEnvironmentVariable("HTTP_PROXY", proxy);
+    }
 
     // A fresh world whose saves say levels 1..level-1 are won with three stars (as WinWin saves them),
     // started from the preloader; the level service is unreachable, so the game keeps its own levels.
