@@ -87,20 +87,23 @@ public class InterfaceSceneTests : IDisposable
     [Fact]
     public void ShopSellsBoostsGivesThemBackAndPlaySpendsEnergy()
     {
-        StartWon(12, ("curIsland", 3), ("RateItShower", 0), ("bananas", 5000));
+        StartWon(12, ("curIsland", 3), ("RateItShower", 0), ("bananas", 5000), ("gems", 5000));
         Type("click btnIsland_03", "wait 2", "click btnLvl_11", "wait 0.5");
 
         var boost = Data.selectedLevel.staticInfo.boosts.First(b => b.type == BoostInfo.Type.B_DOUBLE_SCORE);
-        Assert.Equal(boost.price.ToString(), TextOf("boost_2/price"));      // double score, in bananas
+        bool bananas = boost.currency == BoostInfo.CurrencyType.Bananas;
+        Func<int> money = () => bananas ? Data.bananas : Data.gems;
+        Assert.Equal(boost.price.ToString(), TextOf("boost_2/price"));      // double score
+        Assert.Equal(bananas ? "banan" : "pearl", SpriteOf("boost_2/currency"));
         Type("click boost_2");
-        Assert.Equal(5000 - boost.price, Data.bananas);
+        Assert.Equal(5000 - boost.price, money());
         Assert.EndsWith("-bought", SpriteOf("boost_2"));
-        Type("click boost_2");
-        Assert.Equal(5000, Data.bananas);
+        Type("click boost_2");                                              // given back
+        Assert.Equal(5000, money());
 
-        Data.bananas = 100;
+        if (bananas) Data.bananas = 0; else Data.gems = 0;
         Type("click boost_2", "wait 0.1");                                  // too few: the offer window
-        Assert.Equal(WinOutOf.OutOfType.bananas, WinOutOf.outOfType);
+        Assert.Equal(bananas ? WinOutOf.OutOfType.bananas : WinOutOf.OutOfType.gems, WinOutOf.outOfType);
         Assert.NotNull(Obj("WinOutOf"));
         Type("click btnClose_outof", "wait 0.1");
 
