@@ -170,12 +170,13 @@ public class InterfaceSceneTests : IDisposable
     [Fact]
     public void GoalsListShowsTheOpenGoalsAndTheChestOpensAtFiveKeys()
     {
-        StartWon(8, ("curIsland", 2), ("availableKeys", 5), ("Level_5_goalIsCompleted", 1));
+        var done = Enumerable.Range(0, 7).Select(i => ("Level_" + i + "_goalIsCompleted", 1));   // goals of levels 1-7
+        StartWon(8, done.Append(("curIsland", 2)).Append(("availableKeys", 5)).ToArray());
         Type("click btnGoals_map", "wait 0.1");
         Assert.NotNull(WinGoals.runtime);
         var items = WinGoals.runtime.goalsList_Grid.GetComponentsInChildren<GoalsItem>();
         Assert.Equal(Data.curNonCompletedGoals.Count, items.Length);
-        Assert.Contains(items, i => i.complete.gameObject.activeSelf);      // level 6's goal is done
+        Assert.Contains(items, i => i.complete.gameObject.activeSelf);
         Type("key escape", "wait 0.1");
         Assert.Null(WinGoals.runtime);
 
