@@ -12,11 +12,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
         public static string loadedLevelName { get; internal set; } = "";
-        public static bool isLoadingLevel => Player.pendingLoad != null;
         public static string persistentDataPath
         {
             get
@@ -28,7 +24,6 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static string dataPath => AppContext.BaseDirectory;
         public static void LoadLevel(string name) => LoadLevelAsync(name);
         public static AsyncOperation LoadLevelAsync(string name)
         {
@@ -45,57 +40,38 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => Engine.fixedTime;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => time;
-        public static float unscaledDeltaTime => Player.FrameStep;
-        public static float timeSinceLevelLoad => time - Player.levelLoadTime;
-        public static float smoothDeltaTime => deltaTime;
     }
 
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         internal static bool mouseDown, mouseHeld, mouseUp;
         public static Vector3 mousePosition { get; internal set; }
         public static bool multiTouchEnabled { get; set; } = true;
-        public static int touchCount => 0;
-        public static bool anyKeyDown => keysDown.Count > 0 || mouseDown;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => keysHeld.Contains(key) || keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
         public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
         public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
         internal static void EndFrame() { keysDown.Clear(); mouseDown = mouseUp = false; }
-        internal static void Reset() { EndFrame(); keysHeld.Clear(); mouseHeld = false; mousePosition = Vector3.zero; }
+        internal static void Reset() { EndFrame(); mouseHeld = false; mousePosition = Vector3.zero; }
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 768;
         public static int height { get; set; } = 1024;
-        public static float dpi => 160f;
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; } = true;
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Console.Error.WriteLine("warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) { Player.errors.Add(message + ""); Console.Error.WriteLine("error: " + message); }
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => LogError(e);
         // Lines drawn for the editor's scene view: there is no such view here.
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
     }
 
     public static class PlayerPrefs
@@ -112,20 +88,16 @@ namespace UnityEngine
         }
         internal static void Reload() { data = null; }
 
-        // Values are kept with a type letter: i (int), f (float), s (string).
+        // Values are kept with a type letter: i (int), s (string).
         static string Get(string key, char type) => Data.TryGetValue(key, out string v) && v.Length > 0 && v[0] == type ? v.Substring(1) : null;
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) => Data.Remove(key);
         public static void DeleteAll() => Data.Clear();
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => int.TryParse(Get(key, 'i'), out int v) ? v : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) =>
-            float.TryParse(Get(key, 'f'), System.Globalization.NumberStyles.Float, Values.Inv, out float v) ? v : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Get(key, 's') ?? defaultValue;
         public static void SetInt(string key, int value) => Data[key] = "i" + value.ToString(Values.Inv);
-        public static void SetFloat(string key, float value) => Data[key] = "f" + value.ToString("R", Values.Inv);
         public static void SetString(string key, string value) => Data[key] = "s" + value;
         public static void Save()
         {
@@ -148,7 +120,6 @@ namespace UnityEngine
             }
             return o != null && type.IsInstanceOfType(o) ? o : null;
         }
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         static Object LoadFile(string path)
         {
             string baseName = Path.Combine(AppContext.BaseDirectory, "Resources", path.Replace('/', Path.DirectorySeparatorChar));
@@ -156,6 +127,5 @@ namespace UnityEngine
                 if (File.Exists(baseName + ext)) return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(baseName + ext));
             return null;
         }
-        public static void UnloadUnusedAssets() { }
     }
 }

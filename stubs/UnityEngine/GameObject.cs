@@ -29,7 +29,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool CompareTag(string t) => tag == t;
 
         public bool activeSelf => _active;
         public bool activeInHierarchy
@@ -42,7 +41,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
         public void SetActive(bool value)
         {
             if (_active == value || destroyed) return;
@@ -91,13 +89,6 @@ namespace UnityEngine
             foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-                if (!c.destroyed && Engine.IsNamed(c.GetType(), type)) return c;
-            return null;
-        }
-        public T[] GetComponents<T>() where T : Component => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         public T GetComponentInChildren<T>() where T : Component => GetComponentsInChildren<T>(false).FirstOrDefault();
@@ -114,7 +105,6 @@ namespace UnityEngine
 
         public void SendMessage(string method) => SendMessage(method, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string method, object value) => SendMessage(method, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
         public void SendMessage(string method, object value, SendMessageOptions options)
         {
             if (!activeInHierarchy) return;
@@ -123,10 +113,6 @@ namespace UnityEngine
                 if (!c.destroyed && Engine.Send(c, method, value)) received = true;
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + method + " has no receiver! (" + name + ")");
-        }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject g in Engine.Tree(this).ToList()) g.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
         }
 
         // The first active object with that name, or the object at the path "a/b/c".
@@ -138,8 +124,5 @@ namespace UnityEngine
                 if (go.activeInHierarchy && Engine.EndsWithPath(go.transform, path, name.StartsWith("/"))) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static int suspendWake;        // > 0 while a scene builder runs: objects wake when it ends
         internal static float fixedTime;
 
-        internal sealed class Invocation { internal MonoBehaviour owner; internal string method; internal float at, repeat; }
+        internal sealed class Invocation { internal MonoBehaviour owner; internal string method; internal float at; }
 
         // Every object in hierarchy order (roots in creation order, children depth first).
         internal static IEnumerable<GameObject> Tree(GameObject top)
@@ -139,9 +139,9 @@ namespace UnityEngine
             foreach (Coroutine co in coroutines) if (co.owner == mb) co.done = true;
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour mb, string method, float time)
         {
-            invokes.Add(new Invocation { owner = mb, method = method, at = Time.time + time, repeat = repeat });
+            invokes.Add(new Invocation { owner = mb, method = method, at = Time.time + time });
         }
 
         // ---- destruction ----

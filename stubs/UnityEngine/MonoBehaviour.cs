@@ -8,15 +8,13 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            var m = Engine.FindMethod(GetType(), methodName, value);
+            var m = Engine.FindMethod(GetType(), methodName, null);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method on " + GetType().Name); return null; }
-            var e = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }) as IEnumerator;
+            var e = m.GetParameters().Length == 0 ? m.Invoke(this, null) as IEnumerator : null;
             return e == null ? null : StartCoroutine(e, methodName);
         }
         internal Coroutine StartCoroutine(IEnumerator routine, string methodName)
@@ -32,26 +30,14 @@ namespace UnityEngine
             co.Step();   // runs up to its first yield at once, as the engine does
             return co;
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine c in Engine.coroutines) if (c.owner == this && c.methodName == methodName) c.done = true;
         }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Engine.coroutines) if (c.owner == this && c.Runs(routine)) c.done = true;
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
-        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
+        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking() => Engine.invokes.Exists(i => i.owner == this);
 
-        public static void print(object message) => Debug.Log(message);
     }
 
     // A running coroutine: an iterator stack (a yielded IEnumerator runs nested) and what it waits for.
@@ -69,7 +55,6 @@ namespace UnityEngine
         {
             this.owner = owner; this.methodName = methodName; stack.Push(e);
         }
-        internal bool Runs(IEnumerator e) => stack.Contains(e);
         internal WWW WaitsOn => wait as WWW;
 
         internal bool Ready

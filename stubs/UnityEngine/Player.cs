@@ -21,7 +21,6 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         internal static string pendingLoad;
         internal static bool quitting;
-        internal static float levelLoadTime;
         static GameObject holder;
 
         public const float FrameStep = 1f / 30f;
@@ -61,12 +60,13 @@ namespace UnityEngine
             Engine.fixedTime = 0;
             pendingLoad = null; pendingOps.Clear();
             while (posted.TryDequeue(out _)) { }
-            Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0; Time.timeScale = 1;
+            Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0;
             Input.Reset();
+            Random.seed = 1;   // tests run the same way every time
             PlayerPrefs.Reload();
             Resources.cache.Clear();
             Application.loadedLevelName = "";
-            levelLoadTime = 0; quitting = false; holder = null;
+            quitting = false; holder = null;
             errors.Clear();
             Out = Console.Out;
         }
@@ -107,7 +107,7 @@ namespace UnityEngine
             foreach (var inv in Engine.invokes.Where(i => i.at <= Time.time + 1e-5f).OrderBy(i => i.at).ToList())
             {
                 if (!Engine.invokes.Contains(inv)) continue;
-                if (inv.repeat > 0) inv.at += inv.repeat; else Engine.invokes.Remove(inv);
+                Engine.invokes.Remove(inv);
                 if (!Object.Dead(inv.owner) && !Engine.Send(inv.owner, inv.method, null, true))
                     Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
             }
@@ -160,7 +160,6 @@ namespace UnityEngine
             else
             {
                 Application.loadedLevelName = name;
-                levelLoadTime = Time.time;
                 Engine.suspendWake++;
                 try { build(); }
                 catch (Exception e) { Debug.LogException(e); }
