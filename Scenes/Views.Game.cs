@@ -166,7 +166,7 @@ public static partial class Views
 		var g = Go("Bird");
 		var b = g.AddComponent<Bird>();
 		b.bubble = Sprite("bubble", g.transform).gameObject;
-		b.bubble.transform.localPosition = new Vector3(0.6f, 0.6f, 0);
+		b.bubble.transform.localPosition = new Vector3(0.6f, 1.3f, 0);   // above the floor: win fireworks start here
 		b.sprite_ballsMany = Sprite("sprite_ballsMany", g.transform, "balls_many").gameObject;
 		b.sprite_ballsLess = Sprite("sprite_ballsLess", g.transform, "balls_less").gameObject;
 		b.sprite_Droplet = Sprite("sprite_Droplet", g.transform, "droplet").gameObject;
