@@ -21,7 +21,7 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         internal static string pendingLoad;
         internal static bool quitting;
-        static GameObject holder;
+        internal static GameObject holder;
 
         public const float FrameStep = 1f / 30f;
         public static TextWriter Out { get; set; } = Console.Out;
