@@ -11,8 +11,20 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-public class EngineDeviceTests
+public class EngineDeviceTests : IDisposable
 {
+    readonly string proxy0 = Environment.GetEnvironmentVariable("HTTP_PROXY");
+    readonly string data0 = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+    readonly string dir = Path.Combine(Path.GetTempPath(), "engine2-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
+    {
+        Player.Reset();
+        Environment.SetEnvironmentVariable("HTTP_PROXY", proxy0);
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data0);
+        if (Directory.Exists(dir)) Directory.Delete(dir, true);
+    }
+
     [Fact]
     public void RoundingTextureCutsASquareFromADecodedPngAndClearsItsCorners()
     {
@@ -66,14 +78,9 @@ public class EngineDeviceTests
     {
         string got = null;
         bool err = false;
-        string saved = Environment.GetEnvironmentVariable("HTTP_PROXY");
         Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + proxyPort);
-        try
-        {
-            JSONControll.creatJsonController().POST("{\"type\":\"get\",\"values\":[\"7\"]}", s => got = s, () => err = true);
-            for (int i = 0; i < 100 && got == null && !err; i++) Player.Wait(0.1f);
-        }
-        finally { Environment.SetEnvironmentVariable("HTTP_PROXY", saved); }
+        JSONControll.creatJsonController().POST("{\"type\":\"get\",\"values\":[\"7\"]}", s => got = s, () => err = true);
+        for (int i = 0; i < 100 && got == null && !err; i++) Player.Wait(0.1f);
         answer = got;
         failed = err;
     }
@@ -115,9 +122,9 @@ public class EngineDeviceTests
     }
 
     // A level of the game scene, played from the preloader with no level server, once the grid stopped and "Go" went.
-    static void PlayLevel(int num)
+    void PlayLevel(int num)
     {
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "engine2-tests-" + Environment.ProcessId));
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
         var closed = new TcpListener(IPAddress.Loopback, 0);
         closed.Start();
         Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
@@ -136,11 +143,12 @@ public class EngineDeviceTests
         return CellGrid.runtime.bubbles.SelectMany(row => row).Where(b => b != null);
     }
 
-    static float DistanceToSegment(Vector3 p, Vector3 a, Vector3 b)
+    // How far a 0.3 ball going from start along dir (unit, in the x-y plane) travels before it touches a 0.5 ball at centre.
+    static float Entry(Vector3 centre, Vector3 start, Vector2 dir)
     {
-        Vector2 ab = new Vector2(b.x - a.x, b.y - a.y), ap = new Vector2(p.x - a.x, p.y - a.y);
-        float t = Mathf.Clamp01((ab.x * ap.x + ab.y * ap.y) / (ab.x * ab.x + ab.y * ab.y));
-        return new Vector2(ap.x - ab.x * t, ap.y - ab.y * t).magnitude;
+        float mx = centre.x - start.x, my = centre.y - start.y, along = mx * dir.x + my * dir.y;
+        float across2 = mx * mx + my * my - along * along;
+        return across2 >= 0.64f || along <= 0 ? float.MaxValue : along - Mathf.Sqrt(0.64f - across2);
     }
 
     static void Tap(Vector3 world)
@@ -155,25 +163,23 @@ public class EngineDeviceTests
         Player.Reset();
         PlayLevel(5);
         MovingBubble shot = GameController.runtime.curMovingBubble;
-        Vector3 from = shot.transform.position;
+        Vector3 start = Lemur.runtime.bubblePoint_physics.transform.position;
+        Vector3 aim = shot.transform.position + new Vector3(-4f, 1f, 0);
 
-        Tap(from + new Vector3(-3f, 1.2f, 0));
+        Tap(aim);
 
         List<Vector3> path = shot.keyPositions;
-        Assert.True(path.Count >= 2, "the line did not bounce");
+        Assert.Equal(2, path.Count);
         Transform wall = CellGrid.runtime.wallLeft;
         float face = wall.position.x + wall.lossyScale.x / 2;
-        Assert.Equal(face, path[0].x, 2);
-        Assert.True(path[1].x > path[0].x && path[1].y > path[0].y);
-        GameObject first = shot.bubbleToBounce;
-        Assert.NotNull(first);
-        Assert.Equal(0.5f, Vector3.Distance(first.transform.position, path[path.Count - 1]), 2);
-        var legs = new List<Vector3> { from };
-        legs.AddRange(path);
-        foreach (Bubble ball in GridBalls())
-            for (int i = 0; i + 1 < legs.Count; i++)
-                Assert.True(ball.gameObject == first || DistanceToSegment(ball.transform.position, legs[i], legs[i + 1]) > 0.79f,
-                    "the line passes through " + ball.name);
+        Assert.Equal(face, path[0].x, 3);
+        Vector2 dir = new Vector2(aim.x - start.x, aim.y - start.y).normalized;
+        float toWall = (start.x - face - 0.3f) / -dir.x;
+        Assert.All(GridBalls(), b => Assert.True(Entry(b.transform.position, start, dir) > toWall));
+        Vector2 back = new Vector2(-dir.x, dir.y);
+        Bubble first = GridBalls().OrderBy(b => Entry(b.transform.position, path[0], back)).First();
+        Assert.Same(first.gameObject, shot.bubbleToBounce);
+        Assert.Equal(0.5f, Vector3.Distance(first.transform.position, path[1]), 3);
     }
 
     [Fact]
