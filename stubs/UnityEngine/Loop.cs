@@ -88,7 +88,6 @@ namespace UnityEngine
             }
             return arg == null ? none ?? one : one ?? none;
         }
-        internal static bool Has(Component c, string name) => Methods(c.GetType(), name).Length > 0;
 
         // Calls a method by name with 0 or 1 arguments; false when the component has none that fits.
         internal static bool Send(Component c, string name, object arg, bool noArgument = false)

@@ -71,7 +71,6 @@ namespace UnityEngine
         }
     }
 
-
     public class Component : Object
     {
         internal GameObject go;
