@@ -143,14 +143,13 @@ public static partial class Views
 		return r;
 	}
 
+	// The game opens step 1 on levels 1-4 and, on level 1, step 2 after the first pop.
 	static Transform WinTutorial()
 	{
 		return Win<Tutorial>("WinTutorial", (t, w) =>
 		{
 			string[] texts = { "Touch above the lemur to aim, let go to throw.",
-				"Three or more of a colour pop; balls cut off from the top fall for a drop bonus.",
-				"Bounce off the walls; the bird's button swaps the next ball.",
-				"Free the caged babies: pop their cages with balls of their colour." };
+				"Three or more of a colour pop; balls cut off from the top fall for a drop bonus." };
 			w.steps = new System.Collections.Generic.List<GameObject>();
 			for (int i = 0; i < texts.Length; i++)
 				w.steps.Add(Label("step" + (i + 1), t, texts[i]).gameObject);
