@@ -20,6 +20,7 @@ public static partial class Views
         var menu = windows.AddComponent<MenuController>();   // Start opens winMap
         menu.parent = windows.transform;
         menu.WindowTransform = WindowPrefabs();
+        menu.WindowTransform[(int)MenuController.Window.WinTutorial] = ShopTutorial();   // this scene's steps
         V2.Go("AdModuleObject", anchor).AddComponent<AdModuleObject>();   // the banner while here
     }
 
@@ -190,6 +191,19 @@ public static partial class Views
         V2.Label(anim.transform, "lbl", "-1", 30, 0);
         w.prefab_energyAnim = anim;
         return winShopT = go.transform;
+    }
+
+    // The tutorial window as this scene holds it: the shop's step (levels 5, 6 and 10), not the game's.
+    static Transform shopTutorialT;
+    static Transform ShopTutorial()
+    {
+        if (shopTutorialT != null) return shopTutorialT;
+        var go = Player.Prefab("WinTutorial");
+        go.AddComponent<UIRootScale>();
+        var w = go.AddComponent<Tutorial>();
+        w.steps = new List<GameObject> { V2.Label(go.transform, "step1", "Boosts help you win: buy them here before you play.", 0, 0).gameObject };
+        V2.Button(go.transform, "btnClose_tutorial", "ok", 0, -200);
+        return shopTutorialT = go.transform;
     }
 
     // ---------------------------------------------------------------- rate-it
