@@ -3,17 +3,12 @@ using System.IO;
 using Xunit;
 using com.daltarix.madagascar.scores;
 
-public class BuildTests
+public class BuildTests : World
 {
-	static string TempFile()
-	{
-		return Path.Combine(Path.GetTempPath(), "saver-" + System.Guid.NewGuid().ToString("N"));
-	}
-
 	[Fact]
 	public void BinarySaverSavesAndLoadsThroughAFile()
 	{
-		string file = TempFile();
+		string file = Path.Combine(Dir, "saved");
 		UserInformation user = new UserInformation { id = "42", name = "Ann", currentLevel = 7 };
 
 		BinarySaver.Save(user, file);
@@ -23,13 +18,12 @@ public class BuildTests
 		Assert.Equal("Ann", back.name);
 		Assert.Equal(7, back.currentLevel);
 		Assert.Null(BinarySaver.Load(file + ".missing"));
-		File.Delete(file);
 	}
 
 	[Fact]
 	public void XmlSaverSavesAndLoadsThroughAFile()
 	{
-		string file = TempFile();
+		string file = Path.Combine(Dir, "saved");
 		PlayerDescription player = new PlayerDescription { id = "7", avatarUrl = "http://a/7.png", scorePoints = 300 };
 
 		XMLSaver<PlayerDescription>.Save(player, file);
@@ -39,7 +33,6 @@ public class BuildTests
 		Assert.Equal("http://a/7.png", back.avatarUrl);
 		Assert.Equal(300, back.scorePoints);
 		Assert.Null(XMLSaver<PlayerDescription>.Load(file + ".missing"));
-		File.Delete(file);
 	}
 
 	[Fact]

@@ -1,25 +1,14 @@
 // Engine part 1 (objects, life cycle, coroutines, Invoke, prefabs, scenes, PlayerPrefs, the player) as the
 // game's scripts use it.
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class EngineCoreTests
+public class EngineCoreTests : World
 {
-    // A fresh world with its own persistentDataPath (PlayerPrefs live there).
-    static string Fresh()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
-        Player.Reset();
-        return dir;
-    }
-
     [Fact]
     public void TimerCountsSimulatedSecondsAndItsInvokeSavesThem()
     {
-        Fresh();
         var timer = new GameObject("timers").AddComponent("Timer") as Timer;   // by name, as GlobalDataKeeper adds it
         Assert.NotNull(timer);
         timer.TimerStart();
@@ -40,7 +29,6 @@ public class EngineCoreTests
     [Fact]
     public void DelayedDestroyRemovesItsObjectAfterItsDelay()
     {
-        Fresh();
         var fx = new GameObject("fx");
         var child = new GameObject("spark");
         child.transform.parent = fx.transform;
@@ -74,9 +62,8 @@ public class EngineCoreTests
     }
 
     [Fact]
-    public void OpenWindowOpensACloneWhoseButtonsCloseTheCloneOnly()
+    public void OpenWindowOpensACloneWhoseEnabledButtonsCloseTheCloneOnly()
     {
-        Fresh();
         var (menu, prefab) = Menu();
         Assert.Null(GameObject.Find("WinEmpty"));                // templates are never found
 
@@ -88,6 +75,11 @@ public class EngineCoreTests
         Assert.Equal(2, menu.parent.childCount);
         Assert.NotSame(prefab.GetComponent<WinEmpty>(), win.GetComponent<WinEmpty>());
 
+        BaseButton close = win.GetComponentInChildren<BaseButton>();
+        close.enabled = false;
+        Player.Execute("click WinEmpty/btnClose_empty");
+        Assert.True(win != null);                                  // a disabled button does nothing
+        close.enabled = true;
         Player.Execute("click WinEmpty/btnClose_empty");
         Assert.True(win == null);
         Assert.Single(menu.openedWindows);
@@ -99,7 +91,6 @@ public class EngineCoreTests
     [Fact]
     public void EscapeClosesOnlyTheTopWindow()
     {
-        Fresh();
         var (menu, _) = Menu();
         Transform first = menu.openedWindows.Peek();
         menu.OpenWindow(MenuController.Window.WinEmpty, true);
@@ -119,7 +110,6 @@ public class EngineCoreTests
     [Fact]
     public void SavedProgressIsReadBackAfterARestartButUnsavedPrefsAreLost()
     {
-        Fresh();
         Views.Register();
         Player.Load("preloader");
         Player.Wait(1f);
@@ -130,7 +120,7 @@ public class EngineCoreTests
         keeper.Save();
         PlayerPrefs.SetInt("bananas", 5);                           // never saved
 
-        Player.Reset();                                             // the player stops without quitting
+        Restart();                                                  // the player stops without quitting
         Assert.True(GlobalDataKeeper.runtime == null);
         Player.Load("preloader");
         Player.Wait(1f);
@@ -142,7 +132,6 @@ public class EngineCoreTests
     [Fact]
     public void TypedSessionShowsTheSceneAndQuitSavesThePrefs()
     {
-        Fresh();
         Views.Register();
         var output = new StringWriter();
         Player.Run(new StringReader("wait 1\nshow\nclick nothing_here\nquit\nshow\n"), output);

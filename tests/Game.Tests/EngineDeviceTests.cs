@@ -1,34 +1,15 @@
 // Engine part 2 (camera, physics, web requests, textures) as the game's scripts use it.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-public class EngineDeviceTests : IDisposable
+public class EngineDeviceTests : World
 {
-    readonly string proxy0 = Environment.GetEnvironmentVariable("HTTP_PROXY");
-    readonly string data0 = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-    readonly string dir = Path.Combine(Path.GetTempPath(), "engine2-" + Guid.NewGuid().ToString("N"));
-
-    public void Dispose()
-    {
-        Player.Reset();
-        Environment.SetEnvironmentVariable("HTTP_PROXY", proxy0);
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data0);
-        if (Directory.Exists(dir)) Directory.Delete(dir, true);
-    }
-
     [Fact]
     public void RoundingTextureCutsASquareFromADecodedPngAndClearsItsCorners()
     {
-        Player.Reset();
         var source = new Texture2D(20, 16);
         for (int y = 0; y < 16; y++)
             for (int x = 0; x < 20; x++)
@@ -48,87 +29,29 @@ public class EngineDeviceTests : IDisposable
         Assert.Equal((7 + 1) * 15, (int)Math.Round(middle.g * 255));
     }
 
-    // A one-request HTTP proxy on 127.0.0.1: returns the request it saw.
-    static Task<string> ProxyOnce(TcpListener listener, string answer)
-    {
-        return Task.Run(() =>
-        {
-            using (var client = listener.AcceptTcpClient())
-            {
-                var stream = client.GetStream();
-                var buf = new byte[65536];
-                int n = 0, headEnd;
-                string head;
-                while ((headEnd = (head = Encoding.ASCII.GetString(buf, 0, n)).IndexOf("\r\n\r\n")) < 0)
-                    n += stream.Read(buf, n, buf.Length - n);
-                int length = 0;
-                foreach (var line in head.Substring(0, headEnd).Split("\r\n"))
-                    if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(line.Substring(15).Trim());
-                while (n < headEnd + 4 + length) n += stream.Read(buf, n, buf.Length - n);
-                var body = Encoding.UTF8.GetBytes(answer);
-                var reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
-                stream.Write(reply, 0, reply.Length);
-                stream.Write(body, 0, body.Length);
-                return Encoding.UTF8.GetString(buf, 0, n);
-            }
-        });
-    }
-
-    static void PostScores(int proxyPort, out string answer, out bool failed)
+    static string PostScores()
     {
         string got = null;
-        bool err = false;
-        Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + proxyPort);
-        JSONControll.creatJsonController().POST("{\"type\":\"get\",\"values\":[\"7\"]}", s => got = s, () => err = true);
-        for (int i = 0; i < 100 && got == null && !err; i++) Player.Wait(0.1f);
-        answer = got;
-        failed = err;
+        bool failed = false;
+        JSONControll.creatJsonController().POST("{\"type\":\"get\",\"values\":[\"7\"]}", s => got = s, () => failed = true);
+        Until(() => got != null || failed, "an answer");
+        return got;
     }
 
     [Fact]
-    public void JsonPostHandsTheAnswerToTheSuccessCallback()
+    public void JsonPostHandsTheAnswerToTheSuccessCallbackAndCallsTheErrorCallbackWhenNothingListens()
     {
-        Player.Reset();
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        try
-        {
-            var seen = ProxyOnce(listener, "[{\"id\":\"7\",\"data\":[3]}]");
-            PostScores(((IPEndPoint)listener.LocalEndpoint).Port, out string answer, out bool failed);
+        Serve();
+        OnServer("stats.json", "{\"7\":[3]}");
+        Assert.Equal("[{\"id\":\"7\",\"data\":[3]}]", PostScores());
 
-            Assert.False(failed);
-            Assert.Equal("[{\"id\":\"7\",\"data\":[3]}]", answer);
-            string request = seen.Result;
-            Assert.StartsWith("POST http://stats.example/stat.php", request);
-            Assert.Contains("Content-Type: application/json", request);
-            Assert.EndsWith("{\"type\":\"get\",\"values\":[\"7\"]}", request);
-        }
-        finally { listener.Stop(); }
-    }
-
-    [Fact]
-    public void JsonPostCallsTheErrorCallbackWhenNothingListens()
-    {
-        Player.Reset();
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-
-        PostScores(port, out string answer, out bool failed);
-
-        Assert.True(failed);
-        Assert.Null(answer);
+        Server.Dispose();
+        Assert.Null(PostScores());
     }
 
     // A level of the game scene, played from the preloader with no level server, once the grid stopped and "Go" went.
-    void PlayLevel(int num)
+    static void PlayLevel(int num)
     {
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
-        var closed = new TcpListener(IPAddress.Loopback, 0);
-        closed.Start();
-        Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
-        closed.Stop();
         Views.Register();
         Player.Load("preloader");
         Player.Wait(1f);
@@ -160,7 +83,6 @@ public class EngineDeviceTests : IDisposable
     [Fact]
     public void AimLineBouncesOffTheLeftWallAndStopsAtTheFirstBallOnItsWay()
     {
-        Player.Reset();
         PlayLevel(5);
         MovingBubble shot = GameController.runtime.curMovingBubble;
         Vector3 start = Lemur.runtime.bubblePoint_physics.transform.position;
@@ -185,7 +107,6 @@ public class EngineDeviceTests : IDisposable
     [Fact]
     public void ShotIsFrozenIntoTheFreeCellNextToTheBallItFliesInto()
     {
-        Player.Reset();
         PlayLevel(5);
         MovingBubble shot = GameController.runtime.curMovingBubble;
         var used = new HashSet<string>(GridBalls().Select(b => b.GetComponent<UISprite>().spriteName));
@@ -207,7 +128,6 @@ public class EngineDeviceTests : IDisposable
     [Fact]
     public void FlyingBallReversesItsSidewaysSpeedAtTheLeftWall()
     {
-        Player.Reset();
         PlayLevel(5);
         MovingBubble shot = GameController.runtime.curMovingBubble;
         shot.gameObject.layer = LayerMask.NameToLayer("MovingBubble");

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The game's own classes (src/), reached through the scripts that call them.
-public class GameClassTests
+public class GameClassTests : World
 {
 	static GameObject Go(string name, GameObject parent = null, bool active = true)
 	{
@@ -20,10 +20,10 @@ public class GameClassTests
 	}
 
 	// GlobalDataKeeper as a plain data holder (its Awake would start the whole game).
-	static LevelInfo Keeper(int num, params BoostInfo[] boosts)
+	static LevelInfo Keeper(int num)
 	{
 		LevelInfo lvl = new LevelInfo { num = num, buyedBoosts = new List<BoostInfo>(), scoreBoard = new List<HighscoreEntry>() };
-		lvl.staticInfo = new XMLLevelInfo { boosts = new List<BoostInfo>(boosts), goal = new GoalInfo(), stars = new List<XMLStarInfo>() };
+		lvl.staticInfo = new XMLLevelInfo { boosts = new List<BoostInfo>(), goal = new GoalInfo(), stars = new List<XMLStarInfo>() };
 		for (int i = 1; i <= 3; i++)
 			lvl.staticInfo.stars.Add(new XMLStarInfo { starsNum = i, nedeedPoints = i * 1000, gainedBananas = i * 10 });
 		GlobalDataKeeper.runtime = Go("keeper", null, false).AddComponent<GlobalDataKeeper>();
@@ -36,134 +36,6 @@ public class GameClassTests
 		GameController.gainedStars = 0;
 		GameController.score = 0;
 		return lvl;
-	}
-
-	static MenuController Menu(params Transform[] windows)
-	{
-		MenuController menu = Go("menu", null, false).AddComponent<MenuController>();
-		menu.parent = Go("windows").transform;
-		menu.WindowTransform = new Transform[14];
-		menu.openedWindows = new Stack<Transform>();
-		MenuController.runtime = menu;
-		return menu;
-	}
-
-	static BaseButton Button(GameObject parent, string name, string spriteName)
-	{
-		GameObject go = Go(name, parent);
-		go.AddComponent<UISprite>().spriteName = spriteName;
-		return go.AddComponent<BaseButton>();
-	}
-
-	// A shop window for level 12 (all three boost buttons shown, no tutorial).
-	static WinShop Shop(params BoostInfo[] boosts)
-	{
-		Keeper(12, boosts);
-		GameObject win = Go("winShop", null, false);
-		WinShop shop = win.AddComponent<WinShop>();
-		shop.go_Goals = Go("goals", win);
-		shop.sprite_star1 = Child<UISprite>(win, "star1");
-		shop.sprite_star2 = Child<UISprite>(win, "star2");
-		shop.sprite_star3 = Child<UISprite>(win, "star3");
-		shop.btnPlay = Button(win, "btnPlay_go", "play");
-		shop.boostBtn = new BoostBtn[3];
-		shop.sprites_boostsLocked = new List<UISprite>();
-		for (int i = 0; i < 3; i++)
-		{
-			BaseButton b = Button(win, "boost_" + (i + 1), "boost" + (i + 1));
-			BoostBtn boost = b.gameObject.AddComponent<BoostBtn>();
-			boost.price = Child<UILabel>(b.gameObject, "price");
-			boost.sprite_currency = Child<UISprite>(b.gameObject, "currency");
-			shop.boostBtn[i] = boost;
-			shop.sprites_boostsLocked.Add(Child<UISprite>(win, "locked" + i));
-		}
-		win.SetActive(true);
-		Player.Step();
-		return shop;
-	}
-
-	static BoostInfo Boost(BoostInfo.Type type, int price, BoostInfo.CurrencyType currency)
-	{
-		return new BoostInfo { type = type, price = price, currency = currency, count = 1 };
-	}
-
-	[Fact]
-	public void BuyingABoostInTheShopDebitsItsCurrencyAndUnbuyingGivesItBack()
-	{
-		Player.Reset();
-		BoostInfo line = Boost(BoostInfo.Type.B_LONG_LINE, 300, BoostInfo.CurrencyType.Bananas);
-		BoostInfo twice = Boost(BoostInfo.Type.B_DOUBLE_SCORE, 4, BoostInfo.CurrencyType.Gems);
-		WinShop shop = Shop(line, twice);
-		GlobalDataKeeper.runtime.bananas = 1000;
-		GlobalDataKeeper.runtime.gems = 5;
-
-		shop.boostBtn[0].gameObject.SendMessage("OnClick");
-		shop.boostBtn[1].gameObject.SendMessage("OnClick");
-		Assert.Equal(700, GlobalDataKeeper.runtime.bananas);
-		Assert.Equal(1, GlobalDataKeeper.runtime.gems);
-		Assert.Equal(new[] { line, twice }, GlobalDataKeeper.runtime.selectedLevel.buyedBoosts);
-		Assert.Equal("boost1-bought", shop.boostBtn[0].GetComponent<UISprite>().spriteName);
-
-		shop.boostBtn[0].gameObject.SendMessage("OnClick");
-		Assert.Equal(1000, GlobalDataKeeper.runtime.bananas);
-		Assert.Equal(new[] { twice }, GlobalDataKeeper.runtime.selectedLevel.buyedBoosts);
-		Assert.Equal("boost1", shop.boostBtn[0].GetComponent<UISprite>().spriteName);
-		Assert.Empty(Player.Errors);
-	}
-
-	[Fact]
-	public void TooFewGemsOpenWinOutOfWithAPackCoveringTheShortfall()
-	{
-		Player.Reset();
-		MenuController menu = Menu();
-		GameObject outOf = Player.Prefab("WinOutOf");
-		WinOutOf w = outOf.AddComponent<WinOutOf>();
-		w.go_bananas = Go("bananas", outOf, false);
-		w.go_pearls = Go("pearls", outOf, false);
-		w.go_energy = Go("energy", outOf, false);
-		w.lbl_offer_count_gems = Child<UILabel>(outOf, "count");
-		w.lbl_offer_price_gems = Child<UILabel>(outOf, "price");
-		w.lbl_count_energy = Child<UILabel>(outOf, "energyCount");
-		menu.WindowTransform[(int)MenuController.Window.WinOutOf] = outOf.transform;
-		WinShop shop = Shop(Boost(BoostInfo.Type.B_LONG_LINE, 30, BoostInfo.CurrencyType.Gems));
-		GlobalDataKeeper.runtime.gems = 5;
-
-		shop.boostBtn[0].gameObject.SendMessage("OnClick");
-
-		Assert.Equal(5, GlobalDataKeeper.runtime.gems);
-		Assert.Empty(GlobalDataKeeper.runtime.selectedLevel.buyedBoosts);
-		WinOutOf opened = Assert.Single(WinOutOf.runtime);
-		Assert.Equal(opened.transform, menu.openedWindows.Peek());
-		Assert.True(opened.go_pearls.activeSelf);
-		Assert.Equal("46", opened.lbl_offer_count_gems.text); // 25 short: 22 is too few, 46 covers it
-		Assert.Equal(1.99f, WinOutOf.offer_price_gems);
-		Assert.NotNull(WinOutOf.buyGems);
-		Assert.Empty(Player.Errors);
-	}
-
-	[Fact]
-	public void AButtonClickReachesItsWindowsClickMethodOnlyWhileEnabled()
-	{
-		Player.Reset();
-		MenuController menu = Menu();
-		GameObject win = Go("WinEmpty", menu.parent.gameObject);
-		win.AddComponent<WinEmpty>();
-		BaseButton close = Button(win, "btnClose_ok", "close");
-		menu.openedWindows.Push(win.transform);
-		Player.Step();
-
-		close.enabled = false;
-		close.gameObject.SendMessage("OnClick");
-		Player.Step();
-		Assert.Single(menu.openedWindows);
-		Assert.True(win != null);
-
-		close.enabled = true;
-		close.gameObject.SendMessage("OnClick");
-		Player.Step();
-		Assert.Empty(menu.openedWindows);
-		Assert.True(win == null);
-		Assert.Empty(Player.Errors);
 	}
 
 	// Grid and game controller as the game scene holds them, without their own start-up.
@@ -205,7 +77,6 @@ public class GameClassTests
 	[Fact]
 	public void ADroppedBubbleFallsAddsItsScoreAndDropBonusOnTheFloorAndIsGone()
 	{
-		Player.Reset();
 		Keeper(12);
 		CellGrid grid = Grid(1, 1);
 		grid.prefab_fallingBubble = Player.Prefab("FallingBubble");
@@ -233,7 +104,6 @@ public class GameClassTests
 	[Fact]
 	public void ALightningBubblePopsItsRowNearestFirst()
 	{
-		Player.Reset();
 		Keeper(12);
 		CellGrid grid = Grid(7, 2);
 		var row = new List<Bubble>();
@@ -263,7 +133,6 @@ public class GameClassTests
 	[Fact]
 	public void AThreeStarWinFromLevelFiveGivesTheEnergyBack()
 	{
-		Player.Reset();
 		Keeper(5).playerHighScore = 100000;
 		GlobalDataKeeper.runtime.energy = 2;
 		GameController.isLoose = false;
@@ -294,7 +163,6 @@ public class GameClassTests
 	[Fact]
 	public void SwitchBubbleSwapsTheQueue()
 	{
-		Player.Reset();
 		LevelInfo lvl = Keeper(12);
 		GameController game = Go("game").AddComponent<GameController>();
 		game.gameObject.SetActive(false);

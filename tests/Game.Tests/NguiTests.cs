@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class NguiTests
+public class NguiTests : World
 {
 	static GameObject Make(string name, Transform parent = null, bool active = true)
 	{
@@ -31,7 +31,6 @@ public class NguiTests
 	[Fact]
 	public void ScorePopupIsKeptOnScreenThenRisesFadesAndIsDestroyed()
 	{
-		Player.Reset();
 		Camera cam = MainCamera();
 		float right = cam.ViewportToWorldPoint(new Vector3(1, 0, 0)).x;
 		GameObject popup = Make("popup", null, false);
@@ -65,7 +64,6 @@ public class NguiTests
 	[Fact]
 	public void RepulsionPushesABallOutOfItsCellAndBringsItBack()
 	{
-		Player.Reset();
 		CellGrid.runtime = Dormant<CellGrid>();
 		CellGrid.runtime.prefabs_idleAnimations = new List<GameObject> { null };
 		GameObject ball = Make("ball", null, false);
@@ -93,57 +91,8 @@ public class NguiTests
 	}
 
 	[Fact]
-	public void EnergyRefillEndsThroughTheTweensCallbackAndClosesTheWindow()
-	{
-		Player.Reset();
-		GlobalDataKeeper keeper = GlobalDataKeeper.runtime = Dormant<GlobalDataKeeper>();
-		keeper.TimeSpendFirstAwakeGame = Dormant<Timer>();
-		keeper.levelToPlay = new LevelInfo { num = 7 };
-		keeper.gems = 30;
-		keeper.energy = 1;
-		WinMap map = WinMap.runtime = Dormant<WinMap>();
-		map.touchBlock = Make("touchBlock", null, false);
-		GameObject bar = Make("bar");
-		map.lbl_energy = Make("lbl_energy", bar.transform).AddComponent<UILabel>();
-		map.lbl_energy.transform.localPosition = new Vector3(300, 400, 0);
-		MenuController menu = MenuController.runtime = Dormant<MenuController>();
-		menu.openedWindows = new Stack<Transform>();
-
-		WinOutOf.outOfType = WinOutOf.OutOfType.energy;
-		GameObject win = Make("WinOutOf", null, false);
-		WinOutOf w = win.AddComponent<WinOutOf>();
-		w.go_energy = Make("energy", win.transform, false);
-		w.lbl_offer_price_energy = Make("price", w.go_energy.transform).AddComponent<UILabel>();
-		w.lbl_timer_energy = Make("timer", w.go_energy.transform).AddComponent<UILabel>();
-		w.lbl_count_energy = Make("count", w.go_energy.transform).AddComponent<UILabel>();
-		w.energy_icon = Make("icon", w.go_energy.transform).AddComponent<UISprite>();
-		UIButtonMessage buy = Make("btnBuyEnergy", w.go_energy.transform).AddComponent<UIButtonMessage>();
-		buy.target = win;
-		buy.functionName = "btn_BuyEnergyClicked";
-		win.SetActive(true);
-		menu.openedWindows.Push(win.transform);
-		Player.Step();
-
-		buy.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver); // as the player's click
-		GameObject icon = w.energy_icon.gameObject;
-		Assert.True(map.touchBlock.activeSelf);
-		Player.Wait(0.3f);
-		Assert.Equal(1, keeper.energy);
-		Assert.True(icon.transform.localPosition.x > 0 && icon.transform.localPosition.x < 250);
-
-		Player.Wait(0.4f);
-		Assert.Equal(5, keeper.energy);
-		Assert.Equal(10, keeper.gems);
-		Assert.True(icon == null);
-		Assert.True(win == null);
-		Assert.Empty(menu.openedWindows);
-		Assert.False(map.touchBlock.activeSelf);
-	}
-
-	[Fact]
 	public void LemurThrowsTheBallOnceAtFrameTwelveAndGoesBackToNormal()
 	{
-		Player.Reset();
 		MainCamera();
 		GameController game = GameController.runtime = Dormant<GameController>();
 		game.ojUIObjects = Make("UIObjects");

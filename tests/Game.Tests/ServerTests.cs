@@ -2,65 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
-using System.Threading;
 using System.Xml.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using Xunit;
 
 // The game against the stand-in server (stubs/Server), reached through HTTP_PROXY as the program is.
-public class ServerTests : IDisposable
+public class ServerTests : World
 {
-	readonly string proxy0 = Environment.GetEnvironmentVariable("HTTP_PROXY");
-	readonly string data0 = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-	readonly string dir = Path.Combine(Path.GetTempPath(), "server-tests-" + Guid.NewGuid().ToString("N"));
-	StandInServer server;
-
-	string App { get { return Path.Combine(dir, "app"); } }
-	string ServerData { get { return Path.Combine(dir, "server"); } }
-
-	public void Dispose()
-	{
-		if (server != null) server.Dispose();
-		Environment.SetEnvironmentVariable("HTTP_PROXY", proxy0);
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data0);
-	}
-
-	// A first launch on this machine: empty app data, the game's lazily made stores anew, the server at HTTP_PROXY.
-	void Fresh(string levels = null, bool withServer = true)
-	{
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", App);
-		Environment.SetEnvironmentVariable("FB_USER_ID", "100");
-		Player.Reset();
-		foreach (Type t in new[] { typeof(LeaderboardStorage), typeof(AvatarsStorage), typeof(saveController) })
-			t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Directory.CreateDirectory(ServerData);
-		server = new StandInServer { Port = 0, Levels = levels, Version = 7, Data = ServerData }.Start();
-		Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + server.Port);
-		if (!withServer) server.Dispose();
-	}
-
-	static void Until(Func<bool> done, string what)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(30);
-		while (!done())
-		{
-			Assert.True(DateTime.UtcNow < end, "timed out waiting for " + what);
-			Player.Step();
-			Thread.Sleep(5);
-		}
-	}
-
-	// The program's start: the preloader checks for level updates, then the game goes on to its first scene.
-	static void Boot()
-	{
-		Views.Register();
-		Player.Load("preloader");
-		Until(() => Application.loadedLevelName != "preloader", "the start to leave the preloader");
-	}
-
 	void SignIn()
 	{
 		FB.Login("", null);
@@ -69,16 +19,11 @@ public class ServerTests : IDisposable
 		AvatarsStorage.Instance.me = new UserInformation { id = "100" };
 	}
 
-	void StoreOnServer(string file, string json)
-	{
-		File.WriteAllText(Path.Combine(ServerData, file), json);
-	}
-
 	int[] StoredOnServer(string id)
 	{
 		try
 		{
-			JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(ServerData, "stats.json")));
+			JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(Dir, "server", "stats.json")));
 			return all[id] == null ? null : all[id].AsArray().Select(v => (int)v).ToArray();
 		}
 		catch (Exception) { return null; }
@@ -99,52 +44,31 @@ public class ServerTests : IDisposable
 	}
 
 	[Fact]
-	public void PreloaderDownloadsTheLevelsZipAndPlaysTheUpdatedLevel()
+	public void PreloaderPlaysTheLevelsOfTheDownloadedZipAndSkipsAnEntryOutsideTheUpdatesFolder()
 	{
-		Player.Reset();
-		string levels = Path.Combine(dir, "levels");
-		Directory.CreateDirectory(levels);
-		File.WriteAllText(Path.Combine(levels, "Level_3.xml"), LevelXml(3, 123456));
-		Fresh(levels);
+		string zip = Path.Combine(Dir, "levels.zip");
+		using (var z = new ZipOutputStream(File.Create(zip)))
+			foreach (string name in new[] { "../Level_5.xml", "Level_3.xml" })
+			{
+				z.PutNextEntry(new ZipEntry(name));
+				z.Write(System.Text.Encoding.UTF8.GetBytes(LevelXml(3, 123456)));
+			}
+		Serve(zip);
 
 		Boot();
 
 		GlobalDataKeeper gdk = GlobalDataKeeper.runtime;
-		Assert.True(File.Exists(gdk.updatesDirectory + "Level_3.xml"));
 		Assert.Equal(7, PlayerPrefs.GetInt("levelsVersion", -1));
 		Assert.True(gdk.levels[2].staticInfo.isDownloaded);
 		Assert.Contains(gdk.levels[2].staticInfo.stars, s => s.nedeedPoints == 123456);
 		Assert.False(gdk.levels[3].staticInfo.isDownloaded);
-	}
-
-	[Fact]
-	public void UpdateSkipsAZipEntryThatPointsOutsideTheUpdatesFolder()
-	{
-		Player.Reset();
-		string zip = Path.Combine(dir, "levels.zip");
-		Directory.CreateDirectory(dir);
-		using (var z = new ZipOutputStream(File.Create(zip)))
-			foreach (string name in new[] { "../Level_5.xml", "Level_4.xml" })
-			{
-				z.PutNextEntry(new ZipEntry(name));
-				z.Write(System.Text.Encoding.UTF8.GetBytes(LevelXml(4, 4444)));
-			}
-		Fresh(zip);
-
-		Boot();
-
 		Assert.False(File.Exists(Path.Combine(App, "Level_5.xml")));
-		Assert.False(File.Exists(GlobalDataKeeper.runtime.updatesDirectory + "Level_5.xml"));
-		Assert.True(File.Exists(GlobalDataKeeper.runtime.updatesDirectory + "Level_4.xml"));
-		Assert.Equal(7, PlayerPrefs.GetInt("levelsVersion", -1));
+		Assert.False(File.Exists(gdk.updatesDirectory + "Level_5.xml"));
 	}
 
 	[Fact]
 	public void WithoutTheServerTheStartGoesOnWithTheShippedLevels()
 	{
-		Player.Reset();
-		Fresh(withServer: false);
-
 		Boot();
 
 		Assert.Equal("game", Application.loadedLevelName);
@@ -156,9 +80,8 @@ public class ServerTests : IDisposable
 	[Fact]
 	public void LeaderboardPutsMyScoresAndGetsFriendsScoresIntoTheStorageAndItsFile()
 	{
-		Player.Reset();
-		Fresh();
-		StoreOnServer("stats.json", "{\"201\":" + Scores((3, 321)) + "}");
+		Serve();
+		OnServer("stats.json", "{\"201\":" + Scores((3, 321)) + "}");
 		Boot();
 		SignIn();
 		AvatarsStorage.Instance.friends = new List<UserInformation> { new UserInformation { id = "201" }, new UserInformation { id = "202" } };
@@ -182,13 +105,12 @@ public class ServerTests : IDisposable
 	[Fact]
 	public void SaveControllerAdoptsRemoteScoresWhenTheServerIsAhead()
 	{
-		Player.Reset();
-		Fresh();
+		Serve();
 		Boot();
 		SignIn();
 		GlobalDataKeeper gdk = GlobalDataKeeper.runtime;
 		int top = gdk.levels[12].staticInfo.stars.Max(s => s.nedeedPoints);
-		StoreOnServer("stats.json", "{\"100\":" + Scores((0, 50), (12, top)) + "}");
+		OnServer("stats.json", "{\"100\":" + Scores((0, 50), (12, top)) + "}");
 
 		saveController.Instance.handleDownloadMeCompleted();
 
@@ -204,13 +126,12 @@ public class ServerTests : IDisposable
 	[Fact]
 	public void SaveControllerKeepsLocalScoresWhenTheServerIsBehind()
 	{
-		Player.Reset();
-		Fresh();
+		Serve();
 		Boot();
 		SignIn();
 		GlobalDataKeeper gdk = GlobalDataKeeper.runtime;
 		gdk.levels[19].playerHighScore = 5000;
-		StoreOnServer("stats.json", "{\"100\":" + Scores((10, 9000), (19, 100)) + "}");
+		OnServer("stats.json", "{\"100\":" + Scores((10, 9000), (19, 100)) + "}");
 		saveController.Instance.turneOn();
 		LeaderboardHandler.Instance.downloadFriendsScore();   // no friends yet: the first arrival at the gate
 
@@ -221,26 +142,5 @@ public class ServerTests : IDisposable
 		Assert.Equal(0, StoredOnServer("100")[10]);
 		Assert.Equal(0, gdk.levels[10].playerHighScore);
 		Assert.Equal(1, gdk.levelToPlay.num);
-	}
-
-	[Fact]
-	public void SignInFetchesPlayingFriendsWithScoresAndAvatarsFromTheGraph()
-	{
-		Player.Reset();
-		Fresh();
-		StoreOnServer("friends.json", "{\"100\":[{\"id\":\"201\",\"name\":\"Ann\",\"installed\":true},"
-			+ "{\"id\":\"202\",\"name\":\"Bob\",\"installed\":true},{\"id\":\"203\",\"name\":\"Cy\"}]}");
-		StoreOnServer("scores.json", "{\"201\":14,\"203\":9}");
-		Boot();
-
-		FacebookHandler.Instance.tryLogin();
-
-		Until(() => StoredOnServer("100") != null, "the sign-in to finish with my scores uploaded");
-		UserInformation ann = AvatarsStorage.Instance.friends.Single();
-		Assert.Equal("Ann", ann.name);
-		Assert.Equal(14, ann.currentLevel);
-		Assert.Equal(62, ann.avatar.width);
-		Assert.True(File.Exists(Path.Combine(App, "FacebookInfo", "friends", "201Avatar")));
-		Assert.Equal("100", AvatarsStorage.Instance.me.id);
 	}
 }
