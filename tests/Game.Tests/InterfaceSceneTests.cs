@@ -10,21 +10,25 @@ public class InterfaceSceneTests : IDisposable
 {
     StringWriter output = new StringWriter();       // the player's lines and the log (ads, dialogs)
     TextWriter error = Console.Error;
-    string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY");
+    string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY"), user = Environment.GetEnvironmentVariable("FB_USER_ID");
+    string proxyTo = "http://127.0.0.1:9", app;
+    StandInServer server;
 
     public void Dispose()
     {
+        server?.Dispose();
         Console.SetError(error);
         Environment.SetEnvironmentVariable("HTTP_PROXY", proxy);
+        Environment.SetEnvironmentVariable("FB_USER_ID", user);
     }
 
     // A fresh world whose saves say levels 1..level-1 are won with three stars (as WinWin saves them),
     // started from the preloader; the level service is unreachable, so the game keeps its own levels.
     void StartWon(int level, params (string key, int value)[] prefs)
     {
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "views2-" + Guid.NewGuid().ToString("N")));
-        Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:9");
-        Player.Reset();
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", app = Path.Combine(Path.GetTempPath(), "views2-" + Guid.NewGuid().ToString("N")));
+        Environment.SetEnvironmentVariable("HTTP_PROXY", proxyTo);
+        NewProcess();
         GlobalDataKeeper.fromLevel = GlobalDataKeeper.fromRestart = GlobalDataKeeper.newLevelOpened = false;   // a new process
         Player.Out = output;
         Console.SetError(output);
@@ -43,11 +47,22 @@ public class InterfaceSceneTests : IDisposable
         Assert.Equal("interface", Application.loadedLevelName);
     }
 
+    static void NewProcess()                            // no objects, the game's lazily made stores gone
+    {
+        Player.Reset();
+        foreach (var t in new[] { typeof(LeaderboardStorage), typeof(AvatarsStorage), typeof(saveController) })
+            t.GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+
     static void Type(params string[] lines) { foreach (var l in lines) Player.Execute(l); }
     static GameObject Obj(string name) => GameObject.Find(name);
     static string SpriteOf(string name) => Obj(name).GetComponent<UISprite>().spriteName;
     static string TextOf(string name) => Obj(name).GetComponent<UILabel>().text;
     static GlobalDataKeeper Data => GlobalDataKeeper.runtime;
+    static void Until(Func<bool> done)                  // graph answers come in real time, not frames
+    {
+        for (var end = DateTime.UtcNow.AddSeconds(10); !done() && DateTime.UtcNow < end; ) Player.Wait(0.1f);
+    }
     int Count(string what) => output.ToString().Split('\n').Count(l => l.Contains(what));
 
     [Fact]
@@ -127,29 +142,40 @@ public class InterfaceSceneTests : IDisposable
     }
 
     [Fact]
-    public void WheelBoostBoughtInItsPopupIsApplied()
+    public void WheelBoostBoughtInItsPopupIsAppliedAndUndoRestoresTheLastShot()
     {
-        StartWon(12, ("curIsland", 3), ("RateItShower", 0), ("bananas", 5000), ("gems", 50));
+        StartWon(12, ("curIsland", 3), ("RateItShower", 0), ("gems", 50));
         Type("click btnIsland_03", "wait 2", "click btnLvl_11", "wait 0.5", "click btnPlay_shop", "wait 7");
         Assert.Equal("game", Application.loadedLevelName);
+        var gc = GameController.runtime;
         var popup = WinGame.runtime.boostPopup;
-        Assert.False(popup.gameObject.activeSelf);
+        Func<int> inGrid = () => CellGrid.runtime.bubbles.Sum(r => r.Count(b => b != null));
+        int balls = gc.availableBubbles, grid = inGrid();
 
         var boost = Wheel.runtime.elements[2].boostInfo;                     // the slot in the middle
+        Assert.Equal(BoostInfo.Type.B_BOMB_BUBBLE, boost.type);               // level 11 has unbreakable balls
         Type("click Wheel", "wait 0.1");
         Assert.True(popup.gameObject.activeSelf);
         Assert.Equal(Common.getBoostDescription(boost.type), popup.lbl_Description.text);
         Assert.Equal(boost.price.ToString(), popup.lbl_Price.text);
-
-        int money = boost.currency == BoostInfo.CurrencyType.Bananas ? Data.bananas : Data.gems;
         Type("click btnBuy", "wait 0.1");
         Assert.False(popup.gameObject.activeSelf);
-        Assert.Equal(money - boost.price, boost.currency == BoostInfo.CurrencyType.Bananas ? Data.bananas : Data.gems);
-        Assert.Contains(Wheel.runtime.elements, e => e.boostInfo.type == boost.type && e.sprite_bought.gameObject.activeSelf);
+        Assert.Equal(50 - boost.price, Data.gems);
+        Assert.Equal(new[] { "boost_bomb", "boost_bomb" }, gc.ballsSpriteNameQueue.Take(2));   // the next two balls
+        Assert.Equal(balls + 2, gc.availableBubbles);
 
-        float before = Wheel.runtime.root.localRotation.eulerAngles.z;
-        Type("drag Wheel -10 -10", "wait 1");                               // a flick turns it by a slot
-        Assert.NotEqual(before, Wheel.runtime.root.localRotation.eulerAngles.z);
+        Type("tap 300 700", "wait 3");                                      // the bomb is thrown
+        Assert.True(GameController.score > 0);
+        Assert.Equal(balls + 1, gc.availableBubbles);
+
+        Type("drag Wheel -10 0", "wait 1");                                 // a flick turns it by a slot
+        Assert.Equal(BoostInfo.Type.B_UNDO, Wheel.runtime.elements[2].boostInfo.type);
+        Type("click Wheel", "wait 0.1", "click btnBuy", "wait 0.1");
+        Assert.Equal(50 - boost.price - 10, Data.gems);
+        Assert.Equal(0, GameController.score);                              // the shot is taken back
+        Assert.Equal(grid, inGrid());
+        Assert.Equal(balls + 2, gc.availableBubbles);
+        Assert.Equal("boost_bomb", gc.ballsSpriteNameQueue[0]);
     }
 
     [Fact]
@@ -184,5 +210,48 @@ public class InterfaceSceneTests : IDisposable
         Type("click btnIsland_02", "wait 2");                               // five keys: the chest
         Assert.Equal(bananas + 1000, Data.bananas);
         Assert.Equal(0, Data.availableKeys);
+    }
+
+    [Fact]
+    public void ShopTutorialOnLevelSixShowsTheShopStep()
+    {
+        StartWon(6, ("curIsland", 2));
+        Type("click btnIsland_02", "wait 2", "click btnLvl_06", "wait 1");
+        Assert.Equal("free", TextOf("boost_1/price"));                     // the tutorial's boost
+        Assert.Contains("buy them here", TextOf("WinTutorial/step1"));
+        Type("click btnClose_tutorial", "wait 0.1");
+        Assert.Null(Tutorial.runtime);
+        Assert.NotNull(WinShop.runtime);
+    }
+
+    [Fact]
+    public void SignedInFromTheSettingsTheMapAndShopShowFriendsAndTheBonusIsGivenOnce()
+    {
+        string data = Path.Combine(Path.GetTempPath(), "views2-server-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        File.WriteAllText(Path.Combine(data, "friends.json"), "{\"100\":[{\"id\":\"201\",\"name\":\"Ann\",\"installed\":true}]}");
+        File.WriteAllText(Path.Combine(data, "scores.json"), "{\"201\":7}");       // Ann plays level 7
+        File.WriteAllText(Path.Combine(data, "stats.json"), "{\"201\":[1,2,3,4,5,4000,4100]}");
+        server = new StandInServer { Port = 0, Data = data }.Start();
+        proxyTo = "http://127.0.0.1:" + server.Port;
+        Environment.SetEnvironmentVariable("FB_USER_ID", "100");
+        StartWon(8, ("curIsland", 2));
+
+        Type("click btnSettings_map", "wait 0.5", "click btnFb_settings", "wait 3", "key escape", "wait 0.5");
+        Assert.True(Data.isSignedIn);
+        Assert.Equal(40, Data.gems);
+        Until(() => Obj("btnIsland_02/friendsAvatars").transform.childCount > 0);
+        Assert.Equal(1, Obj("btnIsland_02/friendsAvatars").transform.childCount);
+        Type("click btnIsland_02", "wait 2");
+        Assert.Equal(1, Obj("btnLvl_07/friendsAvatars").transform.childCount);
+        Type("click btnLvl_06", "wait 1");
+        Assert.Contains(Obj("LeaderBoard").GetComponentsInChildren<LeaderBoard_Avatar>(), a => a.nameLabel.text == "Ann");
+
+        NewProcess();                                                       // a new start, still signed in
+        Player.Load("preloader");
+        Player.Wait(3);
+        Assert.True(Data.isSignedIn);
+        Assert.Equal(40, Data.gems);
+        Assert.Empty(Player.Errors);
     }
 }
