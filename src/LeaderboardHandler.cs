@@ -64,7 +64,7 @@ public class LeaderboardHandler : Singleton<LeaderboardHandler>
 
     public void uploadMeScore()
     {
-        if (!GlobalDataKeeper.runtime.isSignedIn || GlobalDataKeeper.runtime.levels.Count == 0)
+        if (!GlobalDataKeeper.runtime.isSignedIn)
             return;
 
         int[] levelsHighScore = new int[GlobalDataKeeper.runtime.levels.Count];

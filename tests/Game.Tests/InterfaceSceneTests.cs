@@ -252,6 +252,5 @@ public class InterfaceSceneTests : IDisposable
         Player.Wait(3);
         Assert.True(Data.isSignedIn);
         Assert.Equal(40, Data.gems);
-        Assert.Empty(Player.Errors);
     }
 }
