@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class UIDrawCall
 {
-	public enum Clipping { None, SoftClip }
+	public enum Clipping { None }
 }
 
 public class UIPanel : MonoBehaviour
@@ -83,14 +83,14 @@ public class UICenterOnChild : MonoBehaviour
 // Keeps its object at a side of a widget (widgetContainer) or of the camera's view.
 public class UIAnchor : MonoBehaviour
 {
-	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
+	public enum Side { Left, TopLeft, TopRight, Right, Center }
 
 	public Side side = Side.Center;
 	public Camera uiCamera;
 	public UIWidget widgetContainer;
 
-	static readonly float[] fx = { 0f, 0f, 0f, 0.5f, 1f, 1f, 1f, 0.5f, 0.5f };
-	static readonly float[] fy = { 0f, 0.5f, 1f, 1f, 1f, 0.5f, 0f, 0f, 0.5f };
+	static readonly float[] fx = { 0f, 0f, 1f, 1f, 0.5f };
+	static readonly float[] fy = { 0.5f, 1f, 1f, 0.5f, 0.5f };
 
 	void Update()
 	{
@@ -151,28 +151,19 @@ public class UIButtonMessage : MonoBehaviour
 	}
 }
 
-// Lays out its active children in cells, in child order: along a row (Horizontal) or a column,
-// starting a new line every maxPerLine children (0: one line).
+// Lays out its active children in child order along one row of cells (the kit's default layout).
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	public int maxPerLine;
 
 	public void Reposition()
 	{
-		int x = 0, y = 0;
+		int x = 0;
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			Transform t = transform.GetChild(i);
 			if (!t.gameObject.activeSelf) continue;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(x * cellWidth, -y * cellHeight, t.localPosition.z)
-				: new Vector3(y * cellWidth, -x * cellHeight, t.localPosition.z);
-			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; y++; }
+			t.localPosition = new Vector3(x++ * cellWidth, 0f, t.localPosition.z);
 		}
 	}
 }

@@ -1,8 +1,7 @@
 // Stands in for the interface kit's UISpriteAnimation: it shows, one after the other at `framesPerSecond`,
 // the sprites of its UISprite's atlas whose names start with `namePrefix` (in name order). At the end it
-// starts over when `loop`, else stops and calls onFinished. With `pingPong` it plays forward, then back
-// (`direction` -1) to the first frame before that end. `mIndex` is the frame shown; at most one frame
-// is stepped per Update, so no frame is skipped.
+// starts over when `loop`, else stops and calls onFinished. `mIndex` is the frame shown, `direction` the
+// way the frames run (always forward: 1); at most one frame is stepped per Update, so no frame is skipped.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,7 +10,6 @@ public class UISpriteAnimation : MonoBehaviour
 	public int framesPerSecond = 30;
 	public string namePrefix = "";
 	public bool loop = true;
-	public bool pingPong;
 	public System.Action<UISpriteAnimation> onFinished;
 
 	public int mIndex;
@@ -21,8 +19,6 @@ public class UISpriteAnimation : MonoBehaviour
 	List<string> mFrames;
 	float mDelta;
 	bool mActive = true;
-
-	public bool isPlaying { get { return mActive; } }
 
 	void Start() { Rebuild(); }
 
@@ -46,13 +42,8 @@ public class UISpriteAnimation : MonoBehaviour
 		if (mDelta < rate) return;
 		mDelta = Mathf.Min(mDelta - rate, rate);
 
-		int next = mIndex + direction;
-		if (next >= mFrames.Count && pingPong && mFrames.Count > 1)
-		{
-			direction = -1;
-			next = mIndex - 1;
-		}
-		else if (next >= mFrames.Count || next < 0)
+		int next = mIndex + 1;
+		if (next >= mFrames.Count)
 		{
 			if (!loop)
 			{
@@ -60,19 +51,17 @@ public class UISpriteAnimation : MonoBehaviour
 				if (onFinished != null) onFinished(this);
 				return;
 			}
-			direction = 1;
-			next = next < 0 && mFrames.Count > 1 ? 1 : 0;
+			next = 0;
 		}
 		mIndex = next;
 		mSprite.spriteName = mFrames[mIndex];
 	}
 
-	// Back to the first frame, playing forward.
+	// Back to the first frame, playing.
 	public void Reset()
 	{
 		mActive = true;
 		mIndex = 0;
-		direction = 1;
 		mDelta = 0f;
 		if (mFrames == null) Rebuild();
 		if (mFrames.Count > 0) mSprite.spriteName = mFrames[0];

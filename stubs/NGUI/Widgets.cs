@@ -7,7 +7,8 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	// A pivot's value is its cell in a 3 x 3 grid, row by row from the top left.
+	public enum Pivot { TopLeft = 0, TopRight = 2, Left = 3, Center = 4, BottomLeft = 6, BottomRight = 8 }
 
 	public Color color = Color.white;
 	public Pivot pivot = Pivot.Center;
@@ -117,7 +118,7 @@ public class UISlicedSprite : UISprite
 
 public class UILabel : UIWidget
 {
-	public enum Effect { None, Shadow, Outline }
+	public enum Effect { None, Outline }
 
 	public string text = "";
 	public Effect effectStyle = Effect.None;

@@ -45,7 +45,7 @@ namespace Chartboost
     /// The component the SDK's events come from.
     public class CBManager : MonoBehaviour
     {
-        public enum CBImpressionError { Internal, NoAdFound, TooManyConnections }
+        public enum CBImpressionError { Internal, NoAdFound }
 
         public static event Action<string, CBImpressionError> didFailToLoadInterstitialEvent;
         public static event Action<string> didShowInterstitialEvent;

@@ -3,7 +3,7 @@
 using System;
 using UnityEngine;
 
-public enum TapjoyViewType { OFFER_WALL, FULLSCREEN_AD, VIDEO_AD }
+public enum TapjoyViewType { OFFER_WALL }
 
 public class TapjoyPlugin : MonoBehaviour
 {

@@ -5,19 +5,11 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
         {
-            return Create(name, lengthSamples, channels, frequency, stream);
-        }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
             var c = new AudioClip();
-            c.name = name; c.samples = lengthSamples; c.channels = channels; c.frequency = frequency;
+            c.name = name;
             c.length = frequency > 0 ? (float)lengthSamples / frequency : 0f;
             return c;
         }
@@ -28,9 +20,7 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         public float volume = 1f;
-        public float pitch = 1f;
         bool playing;
         float started;
 
@@ -42,8 +32,6 @@ namespace UnityEngine
                 return playing;
             }
         }
-
-        public float time { get { return isPlaying ? Time.time - started : 0f; } }
 
         void Awake() { if (playOnAwake && clip != null) Play(); }
 

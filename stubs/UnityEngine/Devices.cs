@@ -1,5 +1,5 @@
 // Stands in for the engine's device-side pieces: Animation (plays for a fixed simulated time), Renderer and
-// Material, GUIElement/GUIText, the Android Java bridge (AndroidJavaClass/AndroidJavaObject/AndroidJNI:
+// Material, GUIText, the Android Java bridge (AndroidJavaClass/AndroidJavaObject/AndroidJNI:
 // each call is logged and answered with a default), and the immediate-mode GUI, GUILayout, GUISkin, GUIStyle
 // (FontStyle is in Values.cs), which are only compiled (nothing draws them).
 using System;
@@ -14,32 +14,26 @@ namespace UnityEngine
         public bool isPlaying { get { return Time.time < until; } }
         public bool Play() { until = Time.time + PlayTime; return true; }
         public bool Play(string animation) { return Play(); }
-        public void Stop() { until = float.NegativeInfinity; }
     }
 
     public class Material : Object
     {
         public Texture mainTexture;
-        public Color color = new Color(1, 1, 1, 1);
-        public Material() { }
-        public Material(Material source) { if (source != null) { mainTexture = source.mainTexture; color = source.color; name = source.name; } }
     }
 
     public class Renderer : Component
     {
         bool on = true;
         public bool enabled { get { return on; } set { on = value; } }
-        public Material sharedMaterial;
+        Material mat;
         public Material material
         {
-            get { if (sharedMaterial == null) sharedMaterial = new Material(); return sharedMaterial; }
-            set { sharedMaterial = value; }
+            get { if (mat == null) mat = new Material(); return mat; }
+            set { mat = value; }
         }
     }
 
-    public class GUIElement : Behaviour { }
-
-    public class GUIText : GUIElement
+    public class GUIText : Behaviour
     {
         public string text = "";
         internal override string Describe() { return text; }
@@ -69,12 +63,8 @@ namespace UnityEngine
         }
 
         public void Call(string methodName, params object[] args) { Log(methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Answer<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) { Log(methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { Log(methodName, args); return Answer<T>(methodName); }
         public T Get<T>(string fieldName) { Log("get " + fieldName, null); return Answer<T>(fieldName); }
-        public T GetStatic<T>(string fieldName) { Log("get " + fieldName, null); return Answer<T>(fieldName); }
-        public void Set<T>(string fieldName, T val) { Log("set " + fieldName, new object[] { val }); }
         public void Dispose() { }
     }
 
@@ -86,7 +76,6 @@ namespace UnityEngine
     public static class AndroidJNI
     {
         public static int AttachCurrentThread() { Debug.Log("[android] AndroidJNI.AttachCurrentThread()"); return 0; }
-        public static int DetachCurrentThread() { Debug.Log("[android] AndroidJNI.DetachCurrentThread()"); return 0; }
     }
 
     public class GUIStyle
@@ -98,14 +87,9 @@ namespace UnityEngine
     public class GUISkin
     {
         public GUIStyle button = new GUIStyle();
-        public GUIStyle label = new GUIStyle();
     }
 
-    public sealed class GUILayoutOption
-    {
-        internal readonly float value;
-        internal GUILayoutOption(float value) { this.value = value; }
-    }
+    public sealed class GUILayoutOption { }
 
     public static class GUI
     {
@@ -116,8 +100,6 @@ namespace UnityEngine
     {
         // Nothing is drawn, so no button is ever pressed.
         public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption(height); }
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption(width); }
+        public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
     }
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
@@ -49,10 +48,7 @@ namespace UnityEngine
         }
 
         public Animation animation => GetComponent<Animation>();
-        public Camera camera => GetComponent<Camera>();
         public Collider collider => GetComponent<Collider>();
-        public Renderer renderer => GetComponent<Renderer>();
-        public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public GUIText guiText => GetComponent<GUIText>();
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -103,8 +99,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public void SendMessage(string method) => SendMessage(method, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string method, object value) => SendMessage(method, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string method, object value, SendMessageOptions options)
         {
             if (!activeInHierarchy) return;

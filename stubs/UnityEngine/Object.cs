@@ -92,8 +92,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() where T : Component => go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component => go.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string method) => go.SendMessage(method, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string method, object value) => go.SendMessage(method, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string method, object value, SendMessageOptions options) => go.SendMessage(method, value, options);
 
         // What the player's `show` prints for this component (NGUI widgets: their text or sprite name).
         internal virtual string Describe() => null;

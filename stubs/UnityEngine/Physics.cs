@@ -10,21 +10,13 @@ namespace UnityEngine
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
                                            "Walls", "Roof", "Bubble", "MovingBubble", "Floor" };
-        public int value;
         public static int NameToLayer(string layerName) { return layerName == null ? -1 : Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] ?? "" : ""; }
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
     }
 
     public struct RaycastHit
     {
         public Vector3 point;
-        public Vector3 normal;
-        public float distance;
         public Collider collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public abstract class Collider : Component
@@ -34,7 +26,7 @@ namespace UnityEngine
         bool on = true;
         public bool enabled { get { return on; } set { on = value; } }
         public bool isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+        internal Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 
         internal bool Live { get { return on && this != null && gameObject.activeInHierarchy; } }
         internal Vector3 Scale(Vector3 v)
@@ -69,9 +61,8 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
-        internal override Vector3 WorldCenter { get { return transform.position + Scale(center); } }
+        internal override Vector3 WorldCenter { get { return transform.position; } }
         internal float WorldRadius
         {
             get { Vector3 s = Scale(new Vector3(1, 1, 1)); return radius * Math.Max(s.x, Math.Max(s.y, s.z)); }
@@ -96,10 +87,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
-        public Vector3 size = new Vector3(1, 1, 1);
-        internal override Vector3 WorldCenter { get { return transform.position + Scale(center); } }
-        internal override Vector3 Extents { get { return Scale(size) * 0.5f; } }
+        internal override Vector3 WorldCenter { get { return transform.position; } }
+        internal override Vector3 Extents { get { return Scale(new Vector3(1, 1, 1)) * 0.5f; } }
         internal override Vector3 Closest(Vector3 p) { return ClosestPointOnBounds(p); }
         internal override float Cast(Vector3 o, Vector3 dir, float r)
         {
@@ -122,7 +111,6 @@ namespace UnityEngine
         public Vector3 velocity;
         public bool useGravity = true;
         public bool isKinematic;
-        public float mass = 1f;
         internal bool moving, bodySet;
         internal Vector3 moveTo, body, mark;
         // As the engine's: setting the position moves the body at once but its transform only at the next
@@ -133,13 +121,13 @@ namespace UnityEngine
             get { return BodyAhead ? body : transform.position; }
             set { body = value; bodySet = true; mark = transform.position; moving = false; }
         }
-        public void AddForce(Vector3 force) { velocity += force * (Time.fixedDeltaTime / mass); }
+        public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime; }
         public void MovePosition(Vector3 p) { moveTo = p; moving = true; }
     }
 
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         static HashSet<long> touching = new HashSet<long>();
 
         internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
@@ -219,7 +207,7 @@ namespace UnityEngine
                 if (t < 0 || t > distance || t >= best) continue;
                 best = t;
                 Vector3 at = origin + dir * t, p = c.Closest(at);
-                hitInfo.collider = c; hitInfo.distance = t; hitInfo.point = p; hitInfo.normal = Norm(at - p);
+                hitInfo.collider = c; hitInfo.point = p;
             }
             return hitInfo.collider != null;
         }

@@ -7,7 +7,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { ARGB32 = 5 }
 
     public class Texture : Object
     {
@@ -19,36 +19,21 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color[] px;
-        public TextureFormat format { get; private set; }
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
+        public Texture2D(int width, int height) { Resize(width, height); }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
-        {
-            this.format = format;
-            Resize(width, height);
-        }
-
-        public bool Resize(int width, int height)
+        void Resize(int width, int height)
         {
             w = Math.Max(0, width); h = Math.Max(0, height);
             px = new Color[w * h];
             for (int i = 0; i < px.Length; i++) px[i] = new Color(1, 1, 1, 1);
-            return true;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Math.Min(Math.Max(x, 0), w - 1); y = Math.Min(Math.Max(y, 0), h - 1);
-            return px[y * w + x];
         }
 
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < w && y < h) px[y * w + x] = color;
         }
-
-        public Color[] GetPixels() { return GetPixels(0, 0, w, h); }
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -67,7 +52,6 @@ namespace UnityEngine
         }
 
         // Pixels live in memory only, so there is nothing to upload.
-        public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 

@@ -48,7 +48,6 @@ namespace UnityEngine
         public void Rotate(Vector3 euler) => _lr = _lr * Quaternion.Euler(euler);
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == _parent || destroyed) return;

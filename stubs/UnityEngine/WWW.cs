@@ -17,13 +17,10 @@ namespace UnityEngine
         string err;
         byte[] data = new byte[0];
 
-        public string url { get; private set; }
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
         public string error { get { return done ? err : null; } }
         public byte[] bytes { get { return done ? data : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public Dictionary<string, string> responseHeaders { get; private set; }
 
         public Texture2D texture
         {
@@ -36,12 +33,9 @@ namespace UnityEngine
         }
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Hashtable headers)
         {
-            this.url = url;
-            responseHeaders = new Dictionary<string, string>();
             HttpRequestMessage req;
             try
             {
@@ -73,8 +67,6 @@ namespace UnityEngine
                 using (var resp = await Client().SendAsync(req))
                 {
                     data = await resp.Content.ReadAsByteArrayAsync();
-                    foreach (var h in resp.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-                    foreach (var h in resp.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
                     if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
             }
