@@ -138,7 +138,7 @@ public class EngineCoreTests : World
 
         string text = output.ToString();
         Assert.Contains("scene: " + Application.loadedLevelName, text);
-        Assert.Contains("GlobalDataKeeper", text);
+        Assert.Contains("lbl_lvl [\"Level 1\"]", text);                 // the started level, as its label shows it
         Assert.Contains("no active object 'nothing_here'", text);
         Assert.Equal(2, text.Split("scene: ").Length);               // nothing ran after quit
         Player.Reset();

@@ -29,24 +29,25 @@ public class EngineDeviceTests : World
         Assert.Equal((7 + 1) * 15, (int)Math.Round(middle.g * 255));
     }
 
-    static string PostScores()
+    static string Post(string type)
     {
         string got = null;
         bool failed = false;
-        JSONControll.creatJsonController().POST("{\"type\":\"get\",\"values\":[\"7\"]}", s => got = s, () => failed = true);
+        JSONControll.creatJsonController().POST("{\"type\":\"" + type + "\",\"values\":[\"7\"]}", s => got = s, () => failed = true);
         Until(() => got != null || failed, "an answer");
         return got;
     }
 
     [Fact]
-    public void JsonPostHandsTheAnswerToTheSuccessCallbackAndCallsTheErrorCallbackWhenNothingListens()
+    public void JsonPostHandsTheAnswerToTheSuccessCallbackAndAFailedStatusOrNoListenerToTheErrorCallback()
     {
         Serve();
         OnServer("stats.json", "{\"7\":[3]}");
-        Assert.Equal("[{\"id\":\"7\",\"data\":[3]}]", PostScores());
+        Assert.Equal("[{\"id\":\"7\",\"data\":[3]}]", Post("get"));
+        Assert.Null(Post("unknown"));                      // the server answers 400
 
         Server.Dispose();
-        Assert.Null(PostScores());
+        Assert.Null(Post("get"));
     }
 
     // A level of the game scene, played from the preloader with no level server, once the grid stopped and "Go" went.
@@ -114,7 +115,8 @@ public class EngineDeviceTests : World
 
         Tap(shot.transform.position + new Vector3(0, 3, 0));
         Bubble target = shot.bubbleToBounce.GetComponent<Bubble>();
-        for (int i = 0; i < 90 && shot.GetComponent<Bubble>() == null; i++) Player.Step();
+        Vector3 last = shot.transform.position;
+        for (int i = 0; i < 90 && shot.GetComponent<Bubble>() == null; i++) { last = shot.transform.position; Player.Step(); }
 
         Bubble frozen = shot.GetComponent<Bubble>();
         Assert.NotNull(frozen);
@@ -123,6 +125,11 @@ public class EngineDeviceTests : World
         Assert.Equal(1, BubblePos.distance(frozen.posInGrid, target.posInGrid));
         Assert.Same(frozen, CellGrid.runtime.bubbles[frozen.posInGrid.y][frozen.posInGrid.x]);
         Assert.Equal(CellGrid.getLocalPosition(frozen.posInGrid), shot.transform.localPosition);
+        var grid = CellGrid.runtime;                             // of the free cells around, the nearest
+        var free = Enumerable.Range(0, grid.bubbles.Count).SelectMany(y => Enumerable.Range(0, grid.bubbles[y].Count).Select(x => new BubblePos(x, y)))
+            .Where(c => BubblePos.distance(c, target.posInGrid) == 1 && (grid.bubbles[c.y][c.x] == null || grid.bubbles[c.y][c.x] == frozen));
+        BubblePos near = free.OrderBy(c => Vector3.Distance(grid.transform.TransformPoint(CellGrid.getLocalPosition(c)), last)).First();
+        Assert.Equal((near.x, near.y), (frozen.posInGrid.x, frozen.posInGrid.y));
     }
 
     [Fact]

@@ -117,6 +117,7 @@ public class PluginTests : World
 			ads.tryShow();   // one point short: the shown ad is replaced
 			Player.Step();
 			Assert.True(Chartboost.CBBinding.hasCachedInterstitial(null));
+			ads.tryShow();   // but not shown before the third point
 			Assert.Single(shown);
 
 			ads.incPointsForShowing();

@@ -75,6 +75,7 @@ public class ServerTests : World
 		Assert.Equal(-1, PlayerPrefs.GetInt("levelsVersion", -1));
 		Assert.Empty(Directory.GetFiles(GlobalDataKeeper.runtime.updatesDirectory));
 		Assert.Equal(50, GlobalDataKeeper.runtime.levels.Count);
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
