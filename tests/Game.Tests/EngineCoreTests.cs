@@ -84,7 +84,7 @@ public class EngineCoreTests : World
         Assert.True(win == null);
         Assert.Single(menu.openedWindows);
         Assert.Equal(1, menu.parent.childCount);
-        Assert.True(prefab.transform.Find("btnClose_empty") != null);   // the template keeps its button
+        Assert.True(prefab.transform.FindChild("btnClose_empty") != null);   // the template keeps its button
         Assert.Empty(Player.Errors);
     }
 

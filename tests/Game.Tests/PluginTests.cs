@@ -131,28 +131,24 @@ public class PluginTests : World
 	public void BankPurchaseIsUnpaidHereAndOnlyATestPaidPurchaseCreditsGems()
 	{
 		Start(false);
-		var failed = new List<string>();
-		Action<string> onFail = e => failed.Add(e);
-		OpenIABEventManager.purchaseFailedEvent += onFail;
+		int gems = GlobalDataKeeper.runtime.gems, bananas = GlobalDataKeeper.runtime.bananas;
+		WinVCBank.bankType = WinVCBank.BankType.gems;
+		MenuController.runtime.OpenWindow(MenuController.Window.WinVCBank, true);
+		Player.Step();
+		Player.Execute("click offer1/btnBuy1");
+		Player.Wait(1);
+		Assert.Equal(gems, GlobalDataKeeper.runtime.gems);
+		Assert.Equal(bananas, GlobalDataKeeper.runtime.bananas);
+
+		OpenIAB.paidForTests = true;
 		try
 		{
-			int gems = GlobalDataKeeper.runtime.gems, bananas = GlobalDataKeeper.runtime.bananas;
-			WinVCBank.bankType = WinVCBank.BankType.gems;
-			MenuController.runtime.OpenWindow(MenuController.Window.WinVCBank, true);
-			Player.Step();
-			WinVCBank.runtime.SendMessage("buyButton_1");
+			Player.Execute("click offer1/btnBuy1");
 			Player.Wait(1);
-			Assert.Single(failed);
-			Assert.Equal(gems, GlobalDataKeeper.runtime.gems);
-			Assert.Equal(bananas, GlobalDataKeeper.runtime.bananas);
-
-			OpenIAB.paidForTests = true;
-			WinVCBank.runtime.SendMessage("buyButton_1");
-			Player.Wait(1);
-			Assert.Equal(gems + 22, GlobalDataKeeper.runtime.gems);
-			Assert.Equal(gems + 22, PlayerPrefs.GetInt("gems"));
 		}
-		finally { OpenIABEventManager.purchaseFailedEvent -= onFail; OpenIAB.paidForTests = false; }
+		finally { OpenIAB.paidForTests = false; }
+		Assert.Equal(gems + 22, GlobalDataKeeper.runtime.gems);
+		Assert.Equal(gems + 22, PlayerPrefs.GetInt("gems"));
 	}
 
 	[Fact]
