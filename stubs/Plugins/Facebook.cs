@@ -1,6 +1,6 @@
 // Stands in for the social network's mobile SDK (FB, FBResult, Facebook.HttpMethod, Facebook.MiniJSON):
 // sign-in as the user named by the FB_USER_ID setting, remembered under persistentDataPath, and
-// graph requests sent over HTTP to the graph host through HTTP_PROXY (the stand-in server).
+// graph requests sent over HTTP to the graph host through HTTP_PROXY (the stand-in server, on 127.0.0.1 only).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -91,13 +91,14 @@ public static class FB
                 q.Append(q.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(kv.Key)).Append('=').Append(Uri.EscapeDataString(kv.Value ?? ""));
             url += (url.Contains("?") ? "&" : "?") + q;
         }
-        string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY") ?? Environment.GetEnvironmentVariable("http_proxy");
-        if (string.IsNullOrEmpty(proxy))
+        string proxy = WWW.LocalProxy();
+        if (proxy == "")
         {
-            Answer(callback, new FBResult(null, "no connection: HTTP_PROXY is not set"));
+            Answer(callback, new FBResult(null, "no connection: HTTP_PROXY names no proxy on 127.0.0.1"));
             return;
         }
         var verb = new System.Net.Http.HttpMethod(method.ToString());
+        Player.SdkRequest(true);
         Task.Run(async () =>
         {
             FBResult result;
@@ -118,6 +119,7 @@ public static class FB
             }
             catch (Exception e) { result = new FBResult(null, e.Message); }
             Answer(callback, result);
+            Player.SdkRequest(false);
         });
     }
 

@@ -22,6 +22,7 @@ namespace UnityEngine
         internal static string pendingLoad;
         internal static bool quitting;
         internal static GameObject holder;
+        static int sdkRequests;   // SDK requests in flight over HTTP (FB.API): simulated time waits for their answers too
 
         public const float FrameStep = 1f / 30f;
         public static TextWriter Out { get; set; } = Console.Out;
@@ -141,12 +142,18 @@ namespace UnityEngine
             }
         }
 
-        // Simulated time must not race real HTTP: block (up to 30 s) while a coroutine waits on a WWW.
+        // Simulated time must not race real HTTP: block (up to 30 s) while a coroutine waits on a WWW
+        // or an SDK request has not answered yet.
         static void WaitForHttp()
         {
             var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < deadline && Engine.coroutines.Any(c => !c.done && c.WaitsOn != null && !c.WaitsOn.isDone))
+            while (DateTime.UtcNow < deadline && (Volatile.Read(ref sdkRequests) > 0
+                   || Engine.coroutines.Any(c => !c.done && c.WaitsOn != null && !c.WaitsOn.isDone)))
                 Thread.Sleep(5);
+        }
+        internal static void SdkRequest(bool started)
+        {
+            if (started) Interlocked.Increment(ref sdkRequests); else Interlocked.Decrement(ref sdkRequests);
         }
 
         static void DoLoad()
@@ -170,6 +177,7 @@ namespace UnityEngine
         }
 
         // The text of `show`: the scene and each active object, indented by depth, with what its components show.
+        // An object that shows nothing, takes no click (no Collider, no OnClick) and has nothing shown below it is left out.
         public static string Show()
         {
             var sb = new StringBuilder("scene: " + Application.loadedLevelName + "\n");
@@ -179,14 +187,18 @@ namespace UnityEngine
         static void ShowTree(GameObject g, int depth, StringBuilder sb)
         {
             if (g.destroyed || !g.activeSelf) return;
-            sb.Append(' ', depth * 2).Append(g.name);
+            var line = new StringBuilder().Append(' ', depth * 2).Append(g.name);
+            bool worth = false;
             foreach (Component c in g.components)
             {
-                string d = c.destroyed ? null : c.Describe();
-                if (d != null) sb.Append(" [").Append(d).Append(']');
+                if (c.destroyed) continue;
+                string d = c.Describe();
+                if (d != null) line.Append(" [").Append(d).Append(']');
+                worth |= d != null || c is Collider || Engine.FindMethod(c.GetType(), "OnClick", null) != null;
             }
-            sb.Append('\n');
-            foreach (Transform t in g.transform.children.ToArray()) ShowTree(t.gameObject, depth + 1, sb);
+            var below = new StringBuilder();
+            foreach (Transform t in g.transform.children.ToArray()) ShowTree(t.gameObject, depth + 1, below);
+            if (worth || below.Length > 0) sb.Append(line).Append('\n').Append(below);
         }
 
         static void SendToAll(string message, object arg)

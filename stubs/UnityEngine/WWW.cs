@@ -1,5 +1,7 @@
 // Stands in for the engine's WWW: a real HTTP request (GET, or POST when data is given, with headers)
 // through HttpClient. HTTP_PROXY (read when the request starts) points it at a proxy such as the stand-in server.
+// Only this machine is reachable: the proxy is used when it is on 127.0.0.1 (or localhost); without one, a
+// request to any other host fails at once with an error.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,14 +59,28 @@ namespace UnityEngine
                 err = e.Message; done = true;
                 return;
             }
-            Task.Run(() => Send(req));
+            string proxy = LocalProxy();
+            if (proxy == "" && !(req.RequestUri.IsAbsoluteUri && req.RequestUri.IsLoopback))
+            {
+                err = "no connection: only 127.0.0.1 is reachable (HTTP_PROXY names no local proxy)"; done = true;
+                return;
+            }
+            Task.Run(() => Send(req, proxy));
         }
 
-        async Task Send(HttpRequestMessage req)
+        // HTTP_PROXY when it is on this machine, else "".
+        internal static string LocalProxy()
+        {
+            string p = Environment.GetEnvironmentVariable("HTTP_PROXY") ?? Environment.GetEnvironmentVariable("http_proxy") ?? "";
+            Uri u;
+            return Uri.TryCreate(p, UriKind.Absolute, out u) && u.IsLoopback ? p : "";
+        }
+
+        async Task Send(HttpRequestMessage req, string proxy)
         {
             try
             {
-                using (var resp = await Client().SendAsync(req))
+                using (var resp = await Client(proxy).SendAsync(req))
                 {
                     data = await resp.Content.ReadAsByteArrayAsync();
                     if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
@@ -78,9 +94,8 @@ namespace UnityEngine
             done = true;
         }
 
-        static HttpClient Client()
+        static HttpClient Client(string proxy)
         {
-            string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY") ?? Environment.GetEnvironmentVariable("http_proxy") ?? "";
             lock (clients)
             {
                 HttpClient c;
