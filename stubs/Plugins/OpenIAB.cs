@@ -1,5 +1,5 @@
-// Stands in for the in-app billing SDK (namespace OnePF). Billing here answers unpaid: a purchase fails
-// with purchaseFailedEvent. Only test code may set OpenIAB.paidForTests to have purchases succeed.
+// Stands in for the in-app billing SDK (namespace OnePF). Billing here answers unpaid: a purchase is
+// refused (logged, no purchaseSucceededEvent). Only test code may set OpenIAB.paidForTests to have purchases succeed.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -40,13 +40,11 @@ namespace OnePF
         public static event Action billingSupportedEvent;
         public static event Action<Inventory> queryInventorySucceededEvent;
         public static event Action<Purchase> purchaseSucceededEvent;
-        public static event Action<string> purchaseFailedEvent;
 
         // Events reach the game on the main loop, after the call that caused them has returned.
         internal static void BillingSupported() { Player.Post(() => { if (billingSupportedEvent != null) billingSupportedEvent(); }); }
         internal static void Inventory(Inventory i) { Player.Post(() => { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(i); }); }
         internal static void Bought(Purchase p) { Player.Post(() => { if (purchaseSucceededEvent != null) purchaseSucceededEvent(p); }); }
-        internal static void NotBought(string e) { Player.Post(() => { if (purchaseFailedEvent != null) purchaseFailedEvent(e); }); }
     }
 
     public static class OpenIAB
@@ -75,8 +73,8 @@ namespace OnePF
         public static void purchaseProduct(string sku, string developerPayload = "")
         {
             Debug.Log("OpenIAB: purchase " + sku);
-            if (options == null) { OpenIABEventManager.NotBought("billing not initialised"); return; }
-            if (!paidForTests) { Debug.Log("OpenIAB: purchase of " + sku + " not paid"); OpenIABEventManager.NotBought("not paid"); return; }
+            if (options == null) { Debug.Log("OpenIAB: purchase refused, billing not initialised"); return; }
+            if (!paidForTests) { Debug.Log("OpenIAB: purchase of " + sku + " not paid"); return; }
             var p = new Purchase { Sku = sku };
             owned.Add(p);
             OpenIABEventManager.Bought(p);

@@ -91,7 +91,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() where T : Component => go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() where T : Component => go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component => go.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string method) => go.SendMessage(method, null, SendMessageOptions.RequireReceiver);
 
         // What the player's `show` prints for this component (NGUI widgets: their text or sprite name).
         internal virtual string Describe() => null;

@@ -76,7 +76,7 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
 
         // A direct child by name, or a path "a/b" below this transform.
-        public Transform Find(string name)
+        public Transform FindChild(string name)
         {
             Transform t = this;
             foreach (string part in name.Split('/'))
@@ -88,7 +88,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string name) => Find(name);
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
