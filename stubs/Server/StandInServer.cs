@@ -1,10 +1,16 @@
 // Stand-in for the game's remote services: the levels host, stats.example/stat.php and graph.facebook.com, answered as an HTTP proxy on 127.0.0.1.
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
 using ICSharpCode.SharpZipLib.Zip;
 
 public sealed class StandInServer : IDisposable

@@ -24,7 +24,6 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static void LoadLevel(string name) => LoadLevelAsync(name);
         public static AsyncOperation LoadLevelAsync(string name)
         {
             var op = new AsyncOperation();

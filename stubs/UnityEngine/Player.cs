@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static GameObject holder;
         static int sdkRequests;   // SDK requests in flight over HTTP (FB.API): simulated time waits for their answers too
 
-        public const float FrameStep = 1f / 30f;
+        const float FrameStep = 1f / 30f;
         public static TextWriter Out { get; set; } = Console.Out;
         public static event Action<bool> onAnswer;
         // The errors the game logged (Debug.LogError and exceptions caught in its messages) since Reset.
@@ -74,7 +74,7 @@ namespace UnityEngine
 
         public static void Load(string scene)
         {
-            Application.LoadLevel(scene);
+            Application.LoadLevelAsync(scene);
             for (int i = 0; i < 1000 && pendingLoad != null; i++) Step();
             Step();   // the scene's objects start
         }

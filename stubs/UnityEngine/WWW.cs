@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
         volatile bool done;
@@ -110,7 +110,5 @@ namespace UnityEngine
                 return c;
             }
         }
-
-        public void Dispose() { }
     }
 }
