@@ -29,15 +29,14 @@ public class PluginTests : World
 	string Info(string file) { return Path.Combine(App, "FacebookInfo", file); }
 
 	[Fact]
-	public void LoginFetchesMyAvatarAndPlayingFriendsGrantsTheBonusOnceAndLogoutClearsThem()
+	public void LoginFetchesMyAvatarAndFriendsAStartRestoresThemAndLogoutClearsThemTheBonusOnlyOnce()
 	{
 		Start(true);
 		int gems = GlobalDataKeeper.runtime.gems;
-		AvatarsStorage store = AvatarsStorage.Instance;
 
 		FacebookHandler.Instance.tryLogin();
+		AvatarsStorage store = AvatarsStorage.Instance;
 		Until(() => store.me != null && store.friends.Count == 1, "my avatar and the friends");
-
 		Assert.True(FB.IsLoggedIn);
 		Assert.Equal("100", store.me.id);
 		Assert.Equal("Ann", store.friends[0].name);
@@ -49,6 +48,15 @@ public class PluginTests : World
 		Assert.Equal(gems + 40, GlobalDataKeeper.runtime.gems);
 		Player.Wait(1);
 
+		// The next start, offline: FB.Init finds the session and the handler shows the cached friends.
+		Server.Dispose();
+		Restart();
+		Start(false);
+		store = AvatarsStorage.Instance;
+		Assert.True(FB.IsLoggedIn);
+		Assert.Equal("100", FB.UserId);
+		Assert.Equal("Ann", store.friends.Single().name);
+
 		FacebookHandler.Instance.tryLogout();
 		Assert.False(FB.IsLoggedIn);
 		Assert.Null(store.me);
@@ -57,26 +65,10 @@ public class PluginTests : World
 		FB.Init(null);
 		Assert.False(FB.IsLoggedIn);
 
+		Serve();
 		FacebookHandler.Instance.tryLogin();
 		Until(() => store.friends.Count == 1, "the friends again");
 		Assert.Equal(gems + 40, GlobalDataKeeper.runtime.gems);
-	}
-
-	[Fact]
-	public void ARememberedSessionIsRestoredAtStartAndLoadsTheCachedFriends()
-	{
-		Start(true);
-		FacebookHandler.Instance.tryLogin();
-		Until(() => AvatarsStorage.Instance.friends.Count == 1, "the friends");
-		Player.Wait(1);
-
-		// The next start, offline: FB.Init finds the session and the handler shows the cached friends.
-		Server.Dispose();
-		Restart();
-		Start(false);
-		Assert.True(FB.IsLoggedIn);
-		Assert.Equal("100", FB.UserId);
-		Assert.Equal("Ann", AvatarsStorage.Instance.friends.Single().name);
 	}
 
 	[Fact]
