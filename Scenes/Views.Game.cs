@@ -37,8 +37,7 @@ public static partial class Views
 		var camGo = Go("Main Camera");
 		camGo.tag = "MainCamera";
 		camGo.transform.position = new Vector3(0, 0, -10);
-		var cam = camGo.AddComponent<Camera>();
-		cam.orthographic = true;
+		camGo.AddComponent<Camera>();
 		camGo.AddComponent<scaleBubbleCameraController>();
 		var bgGo = Go("BG", camGo.transform);
 		bgGo.transform.localPosition = new Vector3(0, 0, 20);

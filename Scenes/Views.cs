@@ -60,10 +60,8 @@ public static partial class Views
 		root.transform.position = new Vector3(0, 1000, 0);
 		var cam = Go("Camera", root.transform);
 		var c = cam.AddComponent<Camera>();
-		c.orthographic = true;
 		c.orthographicSize = 1;
 		c.nearClipPlane = -10;
-		c.farClipPlane = 10;
 		cam.AddComponent<UICamera>();
 		var anchor = Go("Anchor", cam.transform);
 		anchor.AddComponent<UIAnchor>().uiCamera = c;

@@ -139,6 +139,7 @@ public class InterfaceSceneTests : IDisposable
         Type("click btnBuyEnergy", "wait 1");                               // the icon flies to the counter
         Assert.Equal(5, Data.energy);
         Assert.Equal(10, Data.gems);
+        Assert.Null(Obj("WinOutOf"));
     }
 
     [Fact]
