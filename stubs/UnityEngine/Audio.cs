@@ -22,20 +22,20 @@ namespace UnityEngine
         public bool playOnAwake = true;
         public float volume = 1f;
         bool playing;
-        float started;
+        float startedAt;
 
         public bool isPlaying
         {
             get
             {
-                if (playing && !loop && (clip == null || Time.time - started >= clip.length)) playing = false;
+                if (playing && !loop && (clip == null || Time.time - startedAt >= clip.length)) playing = false;
                 return playing;
             }
         }
 
         void Awake() { if (playOnAwake && clip != null) Play(); }
 
-        public void Play() { playing = true; started = Time.time; }
+        public void Play() { playing = true; startedAt = Time.time; }
         public void Stop() { playing = false; }
     }
 }

@@ -23,7 +23,7 @@ namespace UnityEngine
                     {
                         var dst = (Component)pair.Value;
                         foreach (FieldInfo f in Engine.SerializedFields(src.GetType()))
-                            f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, 0));
+                            f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
                         Engine.FillSerialized(dst);
                     }
                 copy.name = original.name + "(Clone)";
@@ -57,7 +57,7 @@ namespace UnityEngine
             return go;
         }
 
-        static object CopyValue(object v, Type declared, Dictionary<Object, Object> map, int depth)
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
         {
             switch (v)
             {
@@ -67,7 +67,7 @@ namespace UnityEngine
                 case Array a:
                     {
                         Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                        for (int i = 0; i < a.Length; i++) n.SetValue(CopyValue(a.GetValue(i), null, map, depth + 1), i);
+                        for (int i = 0; i < a.Length; i++) n.SetValue(CopyValue(a.GetValue(i), map, depth + 1), i);
                         return n;
                     }
             }
@@ -75,14 +75,14 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var n = (IList)Activator.CreateInstance(t);
-                foreach (object e in (IList)v) n.Add(CopyValue(e, null, map, depth + 1));
+                foreach (object e in (IList)v) n.Add(CopyValue(e, map, depth + 1));
                 return n;
             }
             if (depth < 6 && Engine.IsSerializableClass(t))
             {
                 object n = Activator.CreateInstance(t, true);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (!f.IsNotSerialized) f.SetValue(n, CopyValue(f.GetValue(v), f.FieldType, map, depth + 1));
+                    if (!f.IsNotSerialized) f.SetValue(n, CopyValue(f.GetValue(v), map, depth + 1));
                 return n;
             }
             return v;
