@@ -240,7 +240,9 @@ public static partial class Views
 		{
 			g.AddComponent<UILabel>().effectStyle = UILabel.Effect.Outline;
 			g.AddComponent<TweenPosition>().enabled = false;
-			g.AddComponent<TweenAlpha>().enabled = false;
+			var fade = g.AddComponent<TweenAlpha>();
+			fade.to = 0;
+			fade.enabled = false;
 			g.AddComponent<ScorePopupLabel>();
 		});
 	}
