@@ -62,13 +62,14 @@ namespace UnityEngine
             get
             {
                 if (done) return false;
+                if (wait is Coroutine c) return c.done;
+                if (Time.frameCount <= frame) return false;   // as in the engine, other yields resume in a later frame
                 switch (wait)
                 {
                     case WaitForSeconds _: return Time.time >= until - 1e-5f;
-                    case Coroutine c: return c.done;
                     case AsyncOperation a: return a.isDone;
                     case WWW w: return w.isDone;
-                    default: return Time.frameCount > frame;
+                    default: return true;
                 }
             }
         }
