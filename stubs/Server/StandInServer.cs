@@ -193,9 +193,9 @@ public sealed class StandInServer : IDisposable
         lock (gate)
         {
             var friends = Load(Friends);
-            // "me" is the user whose token is sent ("token-<id>" from the sign-in stand-in), else the first in the friends file.
-            var id = parts[0] != "me" ? parts[0] : form.TryGetValue("access_token", out var t) && t != "" ? t.Replace("token-", "")
-                : friends.Select(kv => kv.Key).FirstOrDefault() ?? "me";
+            // "me" is the user whose token is sent ("token-<id>" from the sign-in stand-in); without one there is no "me".
+            var id = parts[0] != "me" ? parts[0] : form.TryGetValue("access_token", out var t) && t.StartsWith("token-") ? t.Substring(6) : null;
+            if (id == null) return Fail(400, "an access token is required to ask about the current user");
             var what = parts.Length > 1 ? parts[1] : "";
             var file = Path.Combine(Data, "scores.json");
             var scores = Load(file);
