@@ -11,9 +11,9 @@ namespace UnityEngine
     {
         internal const float PlayTime = 1f;
         float until = float.NegativeInfinity;
-        public bool isPlaying { get { return Time.time < until; } }
+        public bool isPlaying => Time.time < until;
         public bool Play() { until = Time.time + PlayTime; return true; }
-        public bool Play(string animation) { return Play(); }
+        public bool Play(string animation) => Play();
     }
 
     public class Material : Object
@@ -23,8 +23,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        bool on = true;
-        public bool enabled { get { return on; } set { on = value; } }
+        public bool enabled { get; set; } = true;
         Material mat;
         public Material material
         {
@@ -36,7 +35,7 @@ namespace UnityEngine
     public class GUIText : Behaviour
     {
         public string text = "";
-        internal override string Describe() { return text; }
+        internal override string Describe() => text;
     }
 
     public class AndroidJavaObject : IDisposable
@@ -99,7 +98,7 @@ namespace UnityEngine
     public static class GUILayout
     {
         // Nothing is drawn, so no button is ever pressed.
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
+        public static bool Button(string text, params GUILayoutOption[] options) => false;
+        public static GUILayoutOption Height(float height) => new GUILayoutOption();
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
                                            "Walls", "Roof", "Bubble", "MovingBubble", "Floor" };
-        public static int NameToLayer(string layerName) { return layerName == null ? -1 : Array.IndexOf(names, layerName); }
+        public static int NameToLayer(string layerName) => layerName == null ? -1 : Array.IndexOf(names, layerName);
     }
 
     public struct RaycastHit
@@ -23,12 +23,11 @@ namespace UnityEngine
     {
         static int nextId;
         internal readonly int id = ++nextId;
-        bool on = true;
-        public bool enabled { get { return on; } set { on = value; } }
+        public bool enabled { get; set; } = true;
         public bool isTrigger;
-        internal Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+        internal Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
 
-        internal bool Live { get { return on && this != null && gameObject.activeInHierarchy; } }
+        internal bool Live => enabled && this != null && gameObject.activeInHierarchy;
         internal Vector3 Scale(Vector3 v)
         {
             Vector3 s = transform.lossyScale;
@@ -46,7 +45,7 @@ namespace UnityEngine
             return new Vector3(Clamp(position.x, c.x - h.x, c.x + h.x), Clamp(position.y, c.y - h.y, c.y + h.y), Clamp(position.z, c.z - h.z, c.z + h.z));
         }
         internal abstract Vector3 Extents { get; }
-        internal static float Clamp(float v, float a, float b) { return v < a ? a : v > b ? b : v; }
+        internal static float Clamp(float v, float a, float b) => v < a ? a : v > b ? b : v;
 
         internal bool Overlaps(Collider o)
         {
@@ -62,7 +61,7 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         public float radius = 0.5f;
-        internal override Vector3 WorldCenter { get { return transform.position; } }
+        internal override Vector3 WorldCenter => transform.position;
         internal float WorldRadius
         {
             get { Vector3 s = Scale(new Vector3(1, 1, 1)); return radius * Math.Max(s.x, Math.Max(s.y, s.z)); }
@@ -87,9 +86,9 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        internal override Vector3 WorldCenter { get { return transform.position; } }
-        internal override Vector3 Extents { get { return Scale(new Vector3(1, 1, 1)) * 0.5f; } }
-        internal override Vector3 Closest(Vector3 p) { return ClosestPointOnBounds(p); }
+        internal override Vector3 WorldCenter => transform.position;
+        internal override Vector3 Extents => Scale(new Vector3(1, 1, 1)) * 0.5f;
+        internal override Vector3 Closest(Vector3 p) => ClosestPointOnBounds(p);
         internal override float Cast(Vector3 o, Vector3 dir, float r)
         {
             // slab test against the box grown by r (corners treated as square: a small overestimate)
@@ -130,9 +129,9 @@ namespace UnityEngine
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         static HashSet<long> touching = new HashSet<long>();
 
-        internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-        internal static float Len(Vector3 a) { return (float)Math.Sqrt(Dot(a, a)); }
-        internal static float Dist(Vector3 a, Vector3 b) { return Len(a - b); }
+        internal static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+        internal static float Len(Vector3 a) => (float)Math.Sqrt(Dot(a, a));
+        internal static float Dist(Vector3 a, Vector3 b) => Len(a - b);
         internal static Vector3 Norm(Vector3 a) { float l = Len(a); return l > 1e-9f ? a / l : new Vector3(0, 0, 0); }
 
         static List<Collider> Live()

@@ -12,8 +12,8 @@ namespace UnityEngine
     public class Texture : Object
     {
         protected int w, h;
-        public virtual int width { get { return w; } }
-        public virtual int height { get { return h; } }
+        public virtual int width => w;
+        public virtual int height => h;
     }
 
     public class Texture2D : Texture
@@ -89,6 +89,6 @@ namespace UnityEngine
             }
         }
 
-        static byte B(float v) { return (byte)Math.Round(Math.Min(Math.Max(v, 0f), 1f) * 255f); }
+        static byte B(float v) => (byte)Math.Round(Math.Min(Math.Max(v, 0f), 1f) * 255f);
     }
 }

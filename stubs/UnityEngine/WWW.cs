@@ -19,10 +19,10 @@ namespace UnityEngine
         string err;
         byte[] data = new byte[0];
 
-        public bool isDone { get { return done; } }
-        public string error { get { return done ? err : null; } }
-        public byte[] bytes { get { return done ? data : new byte[0]; } }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
+        public bool isDone => done;
+        public string error => done ? err : null;
+        public byte[] bytes => done ? data : new byte[0];
+        public string text => Encoding.UTF8.GetString(bytes);
 
         public Texture2D texture
         {
