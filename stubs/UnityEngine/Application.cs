@@ -122,7 +122,7 @@ namespace UnityEngine
         static Object LoadFile(string path)
         {
             string baseName = Path.Combine(AppContext.BaseDirectory, "Resources", path.Replace('/', Path.DirectorySeparatorChar));
-            foreach (string ext in new[] { ".xml", ".txt", ".bytes", ".json", ".csv" })
+            foreach (string ext in new[] { ".xml", ".txt", ".bytes" })
                 if (File.Exists(baseName + ext)) return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(baseName + ext));
             return null;
         }
