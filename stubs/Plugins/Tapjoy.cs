@@ -1,5 +1,5 @@
-// Stands in for the offer-wall SDK (TapjoyPlugin, TapjoyViewType): a connection, a points balance
-// kept in PlayerPrefs, and an offer wall that is written to the log.
+// Stands in for the offer-wall SDK (TapjoyPlugin, TapjoyViewType): a connection and an offer wall that is
+// written to the log. No offer can be completed here, so the points balance stays 0 (nothing is earned).
 using System;
 using UnityEngine;
 
@@ -24,8 +24,8 @@ public class TapjoyPlugin : MonoBehaviour
         Raise(connected ? connectCallSucceeded : connectCallFailed);
     }
 
-    /// The balance the offers have earned.
-    public static int QueryTapPoints() { return PlayerPrefs.GetInt("tapjoy_points", 0); }
+    /// The balance the offers have earned: none here.
+    public static int QueryTapPoints() { return 0; }
 
     public static void GetTapPoints()
     {
