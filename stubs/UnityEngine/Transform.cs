@@ -51,13 +51,6 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == _parent || destroyed) return;
-            for (Transform a = p; a != null; a = a._parent)
-                if (a == this) { Debug.LogError("Cannot make " + name + " a child of itself"); return; }
-            if (p != null && InTemplate(p) && !InTemplate(this) && Engine.Tree(go).Any(g => g.components.Any(c => c.awoken && !(c is Transform))))
-            {   // a live object with running scripts cannot move into a prefab
-                Debug.LogError("Setting the parent of a transform which resides in a prefab is disabled to prevent data corruption (" + name + ").");
-                return;
-            }
             Vector3 wp = position, ws = lossyScale; Quaternion wr = rotation;
             if (_parent != null) _parent.children.Remove(this); else Engine.roots.Remove(go);
             _parent = p;
@@ -70,7 +63,6 @@ namespace UnityEngine
             }
             Engine.SyncTree(go);
         }
-        static bool InTemplate(Transform t) => !Object.Dead(Player.holder) && t.root == Player.holder.transform;
         public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
