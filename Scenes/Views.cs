@@ -16,6 +16,8 @@ public static partial class Views
 		Player.RegisterScene("game", BuildGame);
 		Player.RegisterScene("interface", BuildInterface);
 		Player.RegisterResource("Prefabs/Interface/PlayerAvatar", () => PlayerAvatar());
+		// The project's physics settings: the ball in hand (Default) and the grid's balls (Bubble) never meet.
+		Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Default"), LayerMask.NameToLayer("Bubble"), true);
 	}
 
 	// The first scene: the data keeper (loads the levels, checks for updates, opens the next scene),

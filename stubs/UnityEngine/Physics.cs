@@ -128,6 +128,13 @@ namespace UnityEngine
     {
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         static HashSet<long> touching = new HashSet<long>();
+        static readonly int[] ignoredLayers = new int[32];   // the layer-collision setting: bit j of entry i set when layers i and j never meet
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        {
+            if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
+            else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+        }
 
         internal static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         internal static float Len(Vector3 a) => (float)Math.Sqrt(Dot(a, a));
@@ -145,7 +152,7 @@ namespace UnityEngine
             return list;
         }
 
-        // One fixed step: move the bodies, then report pairs that began to overlap with a trigger among them.
+        // One fixed step: move the bodies, then report pairs that began to overlap with a trigger among them (layers set apart never do).
         internal static void Simulate(float dt)
         {
             foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
@@ -169,6 +176,7 @@ namespace UnityEngine
                 {
                     Collider a = cs[i], b = cs[j];
                     if (!(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject) continue;
+                    if ((ignoredLayers[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0) continue;
                     if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
                     if (!a.Overlaps(b)) continue;
                     long key = a.id < b.id ? ((long)a.id << 32) | (uint)b.id : ((long)b.id << 32) | (uint)a.id;

@@ -113,6 +113,17 @@ public class GameSceneTests : IDisposable
 	}
 
 	[Fact]
+	public void ABallDroppedAboveTheLemurFallsPastTheBallInHand()
+	{
+		Start();
+		Click("btnClose_tutorial");
+		Shoot("blue", Pos("Bubble_03_03") + new Vector3(0.4f, 0, 0));   // the lemur turns right; the green one below the pop drops past its hand
+		Assert.Equal(450, GameController.score);
+		Assert.Equal("8", Text("lbl_availableBubbles"));
+		Assert.False(GameController.runtime.curMovingBubble.enabled);    // in hand, not frozen into the grid
+	}
+
+	[Fact]
 	public void RunningOutOfBallsLosesAndRestartReplays()
 	{
 		Start();
