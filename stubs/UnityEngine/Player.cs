@@ -214,8 +214,10 @@ namespace UnityEngine
             return Engine.LiveObjects().FirstOrDefault(g => Engine.EndsWithPath(g.transform, parts, false));
         }
         // NGUI's camera sends input to the object under the pointer, unless mouse input is off or its collider is disabled.
+        // What is pending starts first, as in the engine Start runs before the frame's input (tap and key reach Update after it).
         static GameObject Pointed(string path)
         {
+            StartPending();
             GameObject g = FindActive(path);
             if (g == null) { Out.WriteLine("no active object '" + path + "'"); return null; }
             var cam = Object.FindObjectOfType(typeof(UICamera)) as UICamera;

@@ -217,7 +217,7 @@ public class InterfaceSceneTests : IDisposable
     public void ShopTutorialOnLevelSixShowsTheShopStep()
     {
         StartWon(6, ("curIsland", 2));
-        Type("click btnIsland_02", "wait 2", "click btnLvl_06", "wait 1");
+        Type("click btnIsland_02", "wait 2", "click btnLvl_06", "wait 0.5");   // the tutorial opens in the last frame
         Assert.Equal("free", TextOf("boost_1/price"));                     // the tutorial's boost
         Assert.Contains("buy them here", TextOf("WinTutorial/step1"));
         Type("click btnClose_tutorial", "wait 0.1");
