@@ -161,7 +161,7 @@ public static partial class Views
 	{
 		return Win<WinExtraAmun>("WinExtraAmun", (t, w) =>
 		{
-			Label("lbl_offer", t, "+9 balls for 8 gems");
+			Label("lbl_offer", t, "+8 balls for 8 gems");
 			w.lbl_timer = Label("lbl_timer", t, "15");
 			w.btnBuy = Button("btnBuy_extra", t, "buy").gameObject;
 			w.btnClose = Button("btnClose_extra", t, "close").gameObject;
@@ -189,7 +189,7 @@ public static partial class Views
 			w.go_bananas.SetActive(false);
 			w.go_pearls.SetActive(false);
 			w.go_energy.SetActive(false);
-			w.lbl_count_energy = Label("lbl_count_energy", t);
+			w.lbl_count_energy = Label("lbl_count_energy", w.go_energy.transform);
 			Button("btnClose_outof", t, "close");
 		});
 	}
