@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -12,6 +11,7 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using ICSharpCode.SharpZipLib.Zip;
+using StbImageWriteSharp;
 
 public sealed class StandInServer : IDisposable
 {
@@ -233,7 +233,7 @@ public sealed class StandInServer : IDisposable
     }
 }
 
-// A tiny PNG encoder: a 64x64 picture made from the id (a mirrored 8x8 pattern in a colour of its own).
+// The avatar picture: 64x64, made from the id (a mirrored 8x8 pattern in a colour of its own), written by StbImageWriteSharp.
 static class Png
 {
     public static byte[] Avatar(string id)
@@ -244,36 +244,14 @@ static class Png
         const int size = 64;
         var raw = new MemoryStream();
         for (int y = 0; y < size; y++)
-        {
-            raw.WriteByte(0);
             for (int x = 0; x < size; x++)
             {
                 int cx = Math.Min(x / 8, 7 - x / 8), bit = (y / 8) * 4 + cx;
                 bool on = ((h * 2654435761u + (uint)bit * 40503u) >> 16 & 1) == 1;
                 raw.Write(on ? new[] { r, g, b } : new byte[] { 240, 240, 240 });
             }
-        }
-        var z = new MemoryStream();
-        using (var zs = new ZLibStream(z, CompressionLevel.Optimal, true)) raw.WriteTo(zs);
         var png = new MemoryStream();
-        png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-        Chunk(png, "IHDR", new byte[] { 0, 0, 0, size, 0, 0, 0, size, 8, 2, 0, 0, 0 });
-        Chunk(png, "IDAT", z.ToArray());
-        Chunk(png, "IEND", Array.Empty<byte>());
+        new ImageWriter().WritePng(raw.ToArray(), size, size, ColorComponents.RedGreenBlue, png);
         return png.ToArray();
     }
-
-    static void Chunk(Stream s, string type, byte[] data)
-    {
-        var td = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-        uint crc = 0xFFFFFFFF;
-        foreach (var x in td)
-        {
-            crc ^= x;
-            for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-        }
-        Big(s, (uint)data.Length); s.Write(td); Big(s, ~crc);
-    }
-
-    static void Big(Stream s, uint v) => s.Write(new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v });
 }
