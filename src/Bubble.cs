@@ -772,8 +772,9 @@ public class Bubble : MonoBehaviour
 				enabled = false;
 			}
 		}
-		// Only normal balls score: caged 500, dropped 400, popped 10. Popped points are added at
-		// once with a popup in the ball's colour; dropped points are handed to the falling ball.
+		// Only normal balls score: caged 500, dropped 400, popped 10. Popped and caged points are
+		// added at once, popped ones with a popup in the ball's colour; dropped points are handed to
+		// the falling ball.
 		if (startWasCalled || bubbleType == Type.normal)
 		{
 			if (bubbleType == Type.normal)
@@ -791,7 +792,7 @@ public class Bubble : MonoBehaviour
 				{
 					score += score_pupped;
 				}
-				if (!isDropped)
+				if (!isDropped || isPrison)
 				{
 					GameController.score += score;             
 					if (GameController.runtime != null)

@@ -22,7 +22,7 @@ public class JSONParsers
         jsonString = FindJson(jsonString);
 
         List<object> allscoreJson =  Json.Deserialize(jsonString) as List<object>;
-        int countuser = allscoreJson.Count;
+        int countuser = allscoreJson == null ? 0 : allscoreJson.Count;
 		for(int i =0; i<countuser;i++)
 		{
 			int[] scoreArray = new int [50];

@@ -98,7 +98,8 @@ public class LeaderboardStorage
             if(scoreUser!=0)
             {
                 UserInformation info = AvatarsStorage.Instance.friends.Find( (UserInformation ui) => { return ui.id == item.Key;});
-				bestUsers.Add(info, scoreUser);
+				if (info != null)
+					bestUsers.Add(info, scoreUser);
 			}
         }
 

@@ -78,7 +78,7 @@ public class Wheel : MonoBehaviour {
                     tmp = boosts[i];
                     boosts[i] = boosts[0];
                     boosts[0] = tmp;
-                } else if (boosts[i].type == BoostInfo.Type.B_UNDO) {
+                } else if (boosts[i].type == BoostInfo.Type.B_UNDO && cnt > 1) {
                     tmp = boosts[i];
                     boosts[i] = boosts[1];
                     boosts[1] = tmp;

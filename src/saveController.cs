@@ -122,6 +122,7 @@ public class saveController {
             }
             _turne = false;
             _counter = 0;
+            _withReload = false;
         }
     }
 

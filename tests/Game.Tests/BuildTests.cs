@@ -43,5 +43,6 @@ public class BuildTests : World
 		int[] data = scores["5"];
 		Assert.Equal(50, data.Length);
 		Assert.Equal(new[] { 10, 20, 30, 0 }, data[0..4]);
+		Assert.Empty(JSONParsers.ParsingScore("<html>Service Unavailable</html>"));   // an error page: no scores
 	}
 }

@@ -98,6 +98,11 @@ public class GameClassTests : World
 		Assert.Equal(Bubble.score_dropped, GameController.runtime.gainedDropBonus);
 		Assert.Null(Object.FindObjectOfType(typeof(FallingBubble)));
 		Assert.True(ball == null);
+
+		Bubble caged = Ball(grid, 0, 0, "prison_red");                  // a caged ball dropped scores its 500 at once
+		caged.isDropped = true;
+		caged.simularDestroy();
+		Assert.Equal(Bubble.score_dropped + Bubble.score_prisonBubble, GameController.score);
 		Assert.Empty(Player.Errors);
 	}
 

@@ -177,6 +177,14 @@ public class InterfaceSceneTests : IDisposable
         Assert.Equal(grid, inGrid());
         Assert.Equal(balls + 2, gc.availableBubbles);
         Assert.Equal("boost_bomb", gc.ballsSpriteNameQueue[0]);
+
+        StartWon(6, ("curIsland", 2));                                      // a level 6 whose data has no long line
+        string xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "LevelsXml", "Level_6.xml"));
+        File.WriteAllLines(Data.updatesDirectory + "Level_6.xml", xml.Split('\n').Where(l => !l.Contains("LONG_LINE")));
+        NewProcess();
+        Player.Load("preloader");
+        Type("wait 3", "click btnIsland_02", "wait 2", "click btnLvl_06", "wait 1", "click btnClose_tutorial", "click btnPlay_shop", "wait 5");
+        Assert.Equal(BoostInfo.Type.B_UNDO, Wheel.runtime.elements[2].boostInfo.type);   // the undo alone
     }
 
     [Fact]

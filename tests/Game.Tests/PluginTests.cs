@@ -156,6 +156,10 @@ public class PluginTests : World
 		Assert.Contains("event finish_lvl_" + GlobalDataKeeper.runtime.lastPlayedLevel.num + " {", line);
 		foreach (string p in new[] { "Bubbles_Used", "Time_Spent", "Between_Lvl_Time", "Score", "Soft_Currency", "Hard_Currency", "Energy", "Attempts" })
 			Assert.Contains(p + "=", line);
+
+		Player.Execute("pause");                                        // a pause ends the session, a resume starts one
+		Player.Execute("resume");
+		Assert.Contains("session started", log.ToString().Split('\n').Last(l => l.Contains("Flurry: session ")));
 	}
 
 	[Fact]

@@ -101,6 +101,9 @@ public class ServerTests : World
 		reread.downloadScoresOnFiles();
 		Assert.Equal(321, reread.getFirstUserOnLevel(3).Single().Value);
 		Assert.Equal(new[] { 900, 0, 0, 0, 450 }, StoredOnServer("100")[0..5]);
+
+		AvatarsStorage.Instance.friends.RemoveAt(0);                    // 201 is a friend no more; his stored score stays
+		Assert.Empty(LeaderboardStorage.Instance.getFirstUserOnLevel(3));
 	}
 
 	[Fact]
@@ -122,6 +125,14 @@ public class ServerTests : World
 		Assert.Equal(50, gdk.levels[0].playerHighScore);
 		Assert.Equal(3, PlayerPrefs.GetInt("curIsland"));
 		Assert.Equal(14, PlayerPrefs.GetInt("levelToPlay"));
+
+		saveController.Instance.turneOn();
+		LeaderboardHandler.Instance.downloadFriendsScore();   // the gate opens: the scene reloads with the adopted scores
+		gdk.levels[19].playerHighScore = 5000;
+		saveController.Instance.turneOn();                    // a later sync finds the server behind: no reload, an upload
+		LeaderboardHandler.Instance.downloadFriendsScore();
+		saveController.Instance.handleDownloadMeCompleted();
+		Until(() => StoredOnServer("100")?[19] == 5000, "the local scores on the server");
 	}
 
 	[Fact]

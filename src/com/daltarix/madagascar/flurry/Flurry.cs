@@ -66,6 +66,8 @@ namespace com.daltarix.madagascar.flurry
 		public void OnApplicationPause(bool IsPause){
 			if (IsPause) {
 				FlurryWrapper.EndSession ();
+			} else {
+				FlurryWrapper.StartSession ();
 			}
 
 		
