@@ -25,10 +25,10 @@ public class AmazonChecker : MonoBehaviour {
 
     void Awake()
     {
-        // Destroy(this) removes only this component, not its GameObject.
+        // The helper object goes with the component, so repeated getInstance calls leave nothing behind.
         if (_instance != null || Application.platform != RuntimePlatform.Android)
         {
-            Destroy(this);
+            Destroy(gameObject);
             return;
         }
 

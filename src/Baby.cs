@@ -27,9 +27,8 @@ public class Baby : MonoBehaviour
         isMoving = false;
 
         speed *= Random.value < 0.5f ? 1 : -1;
-        speed = Mathf.Abs(speed);
-
         _curSpeed = speed;
+        speed = Mathf.Abs(speed);
     }
 	
 	void Update ()

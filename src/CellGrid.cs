@@ -491,10 +491,10 @@ public class CellGrid : MonoBehaviour
 		if (actualBubbles.Count == 0)
 			return bubbleNameSprites[0];
 		
-		if (actualBubbles.Count != 1)
+		if (actualBubbles.Distinct().Count() != 1)
 		{
 			if (!string.IsNullOrEmpty(excludeMatName))
-				actualBubbles.Remove(excludeMatName);
+				actualBubbles.RemoveAll(a => a == excludeMatName);
 		}
 		string randMat = actualBubbles[UnityEngine.Random.Range(0, actualBubbles.Count)];
 		

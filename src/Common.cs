@@ -51,7 +51,7 @@ public class Common
 			isUpdated = false;
 		}
 		
-		XmlTextReader reader = new XmlTextReader(sr);
+		using XmlTextReader reader = new XmlTextReader(sr);
 		reader.XmlResolver = null;
 		info = new XMLLevelInfo ();
 		info.isDownloaded = isUpdated;

@@ -27,9 +27,9 @@ public class CutterAvatars : MonoBehaviour
 				{
 					Color black = new Color(0,0,0,0);
 					floatTexture.SetPixel(i, j, black);
-					floatTexture.SetPixel(i, textureSize-j, black);
-					floatTexture.SetPixel(textureSize-i, j, black);
-					floatTexture.SetPixel(textureSize-i, textureSize-j, black);
+					floatTexture.SetPixel(i, textureSize-1-j, black);
+					floatTexture.SetPixel(textureSize-1-i, j, black);
+					floatTexture.SetPixel(textureSize-1-i, textureSize-1-j, black);
 				}
 			}
 		}

@@ -304,7 +304,7 @@ public class GlobalDataKeeper : MonoBehaviour {
     private WWW downloader;
 
     private void unpackLevelsZip() {
-        var s = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(updatesZipFilePath));
+        using var s = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(updatesZipFilePath));
         
         ICSharpCode.SharpZipLib.Zip.ZipEntry theEntry;
 

@@ -1,7 +1,7 @@
 /*
  * Posts a JSON string to a fixed URL and reports the outcome asynchronously. The factory creates a
  * new game object carrying this component, whose coroutine waits for the request and then calls
- * either the success callback with the response text or the error callback.
+ * either the success callback with the response text or the error callback, then removes the object.
  */
 using System.Collections.Generic;
 using System.Collections;
@@ -48,6 +48,6 @@ public class JSONControll : MonoBehaviour
         {
             error();
         }
-
+        Destroy(gameObject);
     }
 }

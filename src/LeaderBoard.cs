@@ -106,10 +106,10 @@ public class LeaderBoard : MonoBehaviour {
             if (_maxScore > max)
             {
                 avatar.score.color = Color.yellow;
+                avatar.score.text = _maxScore.ToString();
 
                 if (WinMap.runtime.playerAvatar != null)
                 {
-                    avatar.score.text = _maxScore.ToString();
                     avatar.picture.spriteName = "icon-user";
                     avatar.picture.MakePixelPerfect();
 
@@ -160,10 +160,10 @@ public class LeaderBoard : MonoBehaviour {
             addAvatar();
             LeaderBoard_Avatar avatar = _avatars[_avatars.Count - 1];
             avatar.score.color = Color.yellow;
+            avatar.score.text = _maxScore.ToString();
 
             if (WinMap.runtime.playerAvatar != null)
             {
-                avatar.score.text = _maxScore.ToString();
                 avatar.picture.spriteName = "icon-user";
                 avatar.picture.MakePixelPerfect();
 

@@ -49,7 +49,7 @@ public class LeaderboardStorage
 
         if (File.Exists(filePathSystemScore))
         {
-            FileStream  file = new FileStream(filePathSystemScore, FileMode.Open, FileAccess.Read);
+            using FileStream  file = new FileStream(filePathSystemScore, FileMode.Open, FileAccess.Read);
             _scores = Deserialize(file);
             file.Close();
         }   

@@ -9,6 +9,10 @@ public class LocalNotificationHandler : MonoBehaviour
 	
     void Awake()
     {
+        if (Instance != null && Instance != this) {
+            Destroy(gameObject);
+            return;
+        }
         Instance =  GetComponent<LocalNotificationHandler>();
 		_instancePluginAndroid = GetComponent<PushNotificationsAndroid>();
 

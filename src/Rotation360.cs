@@ -33,6 +33,7 @@ public class Rotation360 : MonoBehaviour
         else if (Mathf.Abs(mCirkle) > 360 && !this.Loop)
         {
             this.mDelay = Delay;
+            mCirkle = 0;
             transform.localRotation = Quaternion.identity;
         }
         else

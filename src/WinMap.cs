@@ -568,11 +568,8 @@ public class WinMap : BaseWindow
         }
 
 
-        if (GlobalDataKeeper.runtime.energy < 5)
+        if (GlobalDataKeeper.runtime.energy < 5 && GlobalDataKeeper.runtime.lastEnergyGainInit)
         {
-            if (GlobalDataKeeper.runtime.lastEnergyGainInit == false)
-                return;
-
             if (lbl_energyTimer.transform.parent.gameObject.activeSelf == false)
                 lbl_energyTimer.transform.parent.gameObject.SetActive(true);
 
@@ -586,7 +583,7 @@ public class WinMap : BaseWindow
 
             lbl_energyTimer.text = minutes.ToString("D2") + ":" + seconds.ToString("D2") + " left";
         }
-        else
+        else if (GlobalDataKeeper.runtime.energy >= 5)
         {
             if (lbl_energyTimer.transform.parent.gameObject.activeSelf == true)
                 lbl_energyTimer.transform.parent.gameObject.SetActive(false);
@@ -682,7 +679,7 @@ public class WinMap : BaseWindow
             PlayerPrefs.DeleteAll();
             PlayerPrefs.Save();
             GlobalDataKeeper.runtime.levels.ForEach(a => a.gainedStars = 0);
-            GlobalDataKeeper.runtime.levels.RemoveRange(1, GlobalDataKeeper.runtime.levels.Count - 2);
+            GlobalDataKeeper.runtime.levels.RemoveRange(1, GlobalDataKeeper.runtime.levels.Count - 1);
             GlobalDataKeeper.runtime.levelToPlay = GlobalDataKeeper.runtime.levels[0];
             GlobalDataKeeper.runtime.lastPlayedLevel = GlobalDataKeeper.runtime.levels[0];
             GlobalDataKeeper.runtime.availableKeys = 0;

@@ -179,7 +179,7 @@ public class WinOutOf : BaseWindow
 
 	void Update()
 	{
-		if(outOfType == OutOfType.energy)
+		if(go_energy.activeSelf)
 		{
 			int min = GlobalDataKeeper.runtime.time_energyRecharge.Subtract(System.DateTime.Now.Subtract(GlobalDataKeeper.runtime.time_lastEnergyGain)).Minutes;
 			int sec = GlobalDataKeeper.runtime.time_energyRecharge.Subtract(System.DateTime.Now.Subtract(GlobalDataKeeper.runtime.time_lastEnergyGain)).Seconds;

@@ -18,6 +18,7 @@ public class WinPause : BaseWindow
 	{
 		GameController.runtime.isPaused = false;
 		GameObject.Destroy(this.gameObject);
+		MenuController.runtime.openedWindows.Pop();
 	}
 
 	void btnReplayClick(BaseButton btn)

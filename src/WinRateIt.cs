@@ -40,7 +40,7 @@ public class WinRateIt : BaseWindow
 	void btnCloseClick(BaseButton btn)
 	{
 		int curShower = PlayerPrefs.GetInt("RateItShower",8);
-		PlayerPrefs.SetInt("RateItShower", 10 + curShower);
+		PlayerPrefs.SetInt("RateItShower", 10 + Mathf.Max(curShower, GlobalDataKeeper.runtime.levelToPlay.num - 1));
 		MenuController.runtime.openedWindows.Pop ();
 		GameObject.Destroy (this.gameObject);
 	}

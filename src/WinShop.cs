@@ -56,7 +56,7 @@ public class WinShop : BaseWindow
 		if(GlobalDataKeeper.runtime.selectedLevel.gainedStars > 1) { sprite_star2.spriteName = "star"; } else { sprite_star2.spriteName = "empty-star"; }
 		if(GlobalDataKeeper.runtime.selectedLevel.gainedStars > 2) { sprite_star3.spriteName = "star"; } else { sprite_star3.spriteName = "empty-star"; }
 
-		boostBtn.OrderBy(a=>a.name);
+		boostBtn = boostBtn.OrderBy(a=>a.name).ToArray();
 
 		//boosts visible /unvisible/ locked
 		if(GlobalDataKeeper.runtime.selectedLevel.num < 6)

@@ -81,8 +81,11 @@ public class WinWin : BaseWindow
         }
         catch (System.Exception)
         {
+            if (GameController.isLoose == false)
+            {
                 isFirstGame = true;
                 FlurryHandler.Instance.EventPlayedLevel("win", gainedBananas);
+            }
         }
 
 
