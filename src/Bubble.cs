@@ -394,10 +394,10 @@ public class Bubble : MonoBehaviour
 				// the loaded ball.
 				if (!GlobalDataKeeper.runtime.selectedLevel.buyedBoosts.Any(a => a.type == BoostInfo.Type.B_ANTI_BATS))
 				{
-					int batBubbles;
+					int lostBubbles;
 					if (GameController.runtime.availableBubbles <= 3)
 					{
-						batBubbles = GameController.runtime.availableBubbles - 1;
+						lostBubbles = GameController.runtime.availableBubbles - 1;
 						GameController.runtime.availableBubbles = 0;
 						Lemur.runtime.deleteMovingBubble();
                         Bird.runtime.bubble.SetActive(false);
@@ -405,14 +405,14 @@ public class Bubble : MonoBehaviour
 					}
 					else
 					{
-						batBubbles = 3;
-						GameController.runtime.availableBubbles -= batBubbles;
+						lostBubbles = 3;
+						GameController.runtime.availableBubbles -= lostBubbles;
 						if (GameController.runtime.availableBubbles == 1)
 							Bird.runtime.bubble.SetActive(false);
 					}
 					// A loss shows only when the cost is 2 or more; later losses add to the
 					// existing label, whose text "-2" parses to 2.
-					if (batBubbles - 1 > 0)
+					if (lostBubbles - 1 > 0)
 					{
 						if (Bird.runtime.ojLostedLabel == null)
 						{
@@ -420,7 +420,7 @@ public class Bubble : MonoBehaviour
 							scoreGo.transform.parent = GameController.runtime.ojUIObjects.transform;
 							scoreGo.transform.position = Bird.runtime.transform.position + new Vector3(0, 1.5f, -3);
 							scoreGo.transform.localScale *= 1.4f;
-							scoreGo.GetComponent<UILabel>().text = "-" + batBubbles.ToString();
+							scoreGo.GetComponent<UILabel>().text = "-" + lostBubbles.ToString();
 							Color effect = new Color(0.3254902f, 0.20784314f, 0.78431374f, 1);
 							scoreGo.GetComponent<UILabel>().color = Color.red;
 							scoreGo.GetComponent<UILabel>().effectColor = effect;
@@ -429,7 +429,7 @@ public class Bubble : MonoBehaviour
 						else
 						{
 							int curLossed = -int.Parse(Bird.runtime.ojLostedLabel.GetComponent<UILabel>().text);
-							Bird.runtime.ojLostedLabel.GetComponent<UILabel>().text = "-" + (curLossed + batBubbles).ToString();
+							Bird.runtime.ojLostedLabel.GetComponent<UILabel>().text = "-" + (curLossed + lostBubbles).ToString();
 						}
 					}
 				}
@@ -507,26 +507,26 @@ public class Bubble : MonoBehaviour
 					neighborsWithSameColor.AddRange(tmpCheckList);
 			}
 		}
-		// Only normal, uncaged balls turn to mud; sprite index 10 equals (int)Type.mud.
+		// Only normal, uncaged balls turn to mud.
 		foreach (var bubble in mudBubbles)
 		{
 			if (bubble.bubbleType == Type.normal && !bubble.isPrison)
 			{
 				bubble.bubbleType = Type.mud;
-				bubble.sprite.spriteName = CellGrid.runtime.bubbleNameSprites[10];
+				bubble.sprite.spriteName = CellGrid.runtime.bubbleNameSprites[(int)Type.mud];
 			}
 		}
 		// More than two entries means the shot plus at least two matching balls; the bomb always
 		// triggers.
 		if (neighborsWithSameColor.Count > 2 || ((boost != null) && boost.type == BoostInfo.Type.B_BOMB_BUBBLE))
 		{
-			var tmp = neighborsWithSameColor.Select(a=>a.bubble).ToList();
+			var groupBubbles = neighborsWithSameColor.Select(a=>a.bubble).ToList();
 			// Ice touching the group is skipped if its matching partner is the current moving
 			// ball.
 			var mainBubble = GameController.runtime.curMovingBubble.GetComponent<Bubble>();
-			foreach (var curNeighbors in tmp)
+			foreach (var groupBubble in groupBubbles)
 			{
-				foreach (var neighbor in curNeighbors.getNeighbors())
+				foreach (var neighbor in groupBubble.getNeighbors())
 				{
 					if (neighbor.bubbleType == Type.ice)
 					{
@@ -536,7 +536,7 @@ public class Bubble : MonoBehaviour
 							// colour, with "prison_" stripped for caged ones, becomes normal and
 							// is counted as normal.
 							Bubble normalNeighbor = neighbor.getNeighbors()
-								.Intersect(tmp.Where(a => a.bubbleType == Type.normal))
+								.Intersect(groupBubbles.Where(a => a.bubbleType == Type.normal))
 								.FirstOrDefault();
 							if (normalNeighbor != null && normalNeighbor != mainBubble)
 							{

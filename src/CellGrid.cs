@@ -133,14 +133,14 @@ public class CellGrid : MonoBehaviour
 	
 	void checkCameraSize ()
 	{
-		Vector3 f1 = Camera.main.ViewportToWorldPoint (new Vector3 (0, 1, 10));
-		Vector3 f2 = Camera.main.ViewportToWorldPoint (new Vector3 (1, 0 , 10)); 
+		Vector3 topLeft = Camera.main.ViewportToWorldPoint (new Vector3 (0, 1, 10));
+		Vector3 bottomRight = Camera.main.ViewportToWorldPoint (new Vector3 (1, 0 , 10)); 
 		int attempts = 0;
-		while ((f2 - f1).x < sizeInUnits.x)
+		while ((bottomRight - topLeft).x < sizeInUnits.x)
 		{
 			Camera.main.orthographicSize += 0.1f;
-			f1 = Camera.main.ViewportToWorldPoint (new Vector3 (0, 1, 10));
-			f2 = Camera.main.ViewportToWorldPoint (new Vector3 (1, 0 , 10)); 		
+			topLeft = Camera.main.ViewportToWorldPoint (new Vector3 (0, 1, 10));
+			bottomRight = Camera.main.ViewportToWorldPoint (new Vector3 (1, 0 , 10)); 		
 			attempts ++;
 			if (attempts > 1500)
 				return;
@@ -149,11 +149,11 @@ public class CellGrid : MonoBehaviour
 		checkScreenCenter(false);
 		
 		attempts = 0;
-		while ((f2 - f1).x > sizeInUnits.x)
+		while ((bottomRight - topLeft).x > sizeInUnits.x)
 		{
 			Camera.main.orthographicSize -= 0.1f;
-			f1 = Camera.main.ViewportToWorldPoint (new Vector3 (0, 1, 10));
-			f2 = Camera.main.ViewportToWorldPoint (new Vector3 (1, 0 , 10)); 
+			topLeft = Camera.main.ViewportToWorldPoint (new Vector3 (0, 1, 10));
+			bottomRight = Camera.main.ViewportToWorldPoint (new Vector3 (1, 0 , 10)); 
 			attempts ++;
 			if (attempts > 1500)
 				return;
@@ -207,19 +207,19 @@ public class CellGrid : MonoBehaviour
 				
 				if (initBubbles[j][i] != -1)
 				{
-					GameObject newBubblePrefab = Instantiate(prefab_Bubble) as GameObject;
+					GameObject newBubble = Instantiate(prefab_Bubble) as GameObject;
 					BubblePos bubblePosInGrid = new BubblePos();
 					bubblePosInGrid.x = i;
 					
 					bubblePosInGrid.y = j;
-					newBubblePrefab.transform.parent = transform;
-					newBubblePrefab.transform.localPosition = getLocalPosition(bubblePosInGrid);
+					newBubble.transform.parent = transform;
+					newBubble.transform.localPosition = getLocalPosition(bubblePosInGrid);
 					
-					newBubblePrefab.name = "Bubble_" + j.ToString("D2") + "_" + i.ToString("D2");
+					newBubble.name = "Bubble_" + j.ToString("D2") + "_" + i.ToString("D2");
 					
 					int material = initBubbles[j][i];
 					
-					Bubble bubble = newBubblePrefab.GetComponent<Bubble>();
+					Bubble bubble = newBubble.GetComponent<Bubble>();
 					
 					bubble.setSprite(material);
 					
@@ -381,10 +381,10 @@ public class CellGrid : MonoBehaviour
 		wallRight.renderer.enabled = false;
 		
 		wallLeft.localScale = new Vector3(wallLeft.localScale.x, 1000, 10);
-		Vector3 lRot = wallLeft.localPosition;
-		lRot.x =  - wallLeft.localScale.x/2;
-		lRot.y = -sizeInUnits.y/2;
-		wallLeft.localPosition = lRot;
+		Vector3 lPos = wallLeft.localPosition;
+		lPos.x =  - wallLeft.localScale.x/2;
+		lPos.y = -sizeInUnits.y/2;
+		wallLeft.localPosition = lPos;
 		wallLeft.renderer.enabled = false;
 
 		roof.localScale = new Vector3(100,1,1);
@@ -496,9 +496,7 @@ public class CellGrid : MonoBehaviour
 			if (!string.IsNullOrEmpty(excludeMatName))
 				actualBubbles.RemoveAll(a => a == excludeMatName);
 		}
-		string randMat = actualBubbles[UnityEngine.Random.Range(0, actualBubbles.Count)];
-		
-		return randMat;
+		return actualBubbles[UnityEngine.Random.Range(0, actualBubbles.Count)];
 	}
 	//get sprite on field
 	public List<string> getActualMaterials()

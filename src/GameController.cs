@@ -470,36 +470,36 @@ public class GameController : MonoBehaviour
                     }
                     else if (puppingSequence <= 16)
                     {
-                        addScore = 300;
-                        addScore += 100 * (puppingSequence - 5);
+                        addScore = puppingSeq_5;
+                        addScore += puppingSeq_coeff1 * (puppingSequence - 5);
                     }
                     else if (puppingSequence <= 19)
                     {
                         addScore = 1400;
-                        addScore += 1000 * (puppingSequence - 16);
+                        addScore += puppingSeq_coeff2 * (puppingSequence - 16);
                     }
                     else
                     {
                         addScore = 4400;
-                        addScore += 2000 * (puppingSequence - 19);
+                        addScore += puppingSeq_coeff3 * (puppingSequence - 19);
                     }
                     
                     score += addScore;
 
                     if (prefab_popupScore != null && addScore != 0)
                     {
-                        GameObject myObject = Instantiate(runtime.prefab_popupScore) as GameObject;
-                        myObject.transform.parent = runtime.ojUIObjects.transform;
-                        myObject.transform.localScale *= 1.1f;
-                        myObject.transform.position = MovingBubble.lastPos - new Vector3(0, 0, 5);
-                        myObject.GetComponent<UILabel>().text = "Pop bonus\n" + addScore.ToString();
+                        GameObject bonusPopup = Instantiate(runtime.prefab_popupScore) as GameObject;
+                        bonusPopup.transform.parent = runtime.ojUIObjects.transform;
+                        bonusPopup.transform.localScale *= 1.1f;
+                        bonusPopup.transform.position = MovingBubble.lastPos - new Vector3(0, 0, 5);
+                        bonusPopup.GetComponent<UILabel>().text = "Pop bonus\n" + addScore.ToString();
                         Color effectColor = Color.white;
                         int ind = CellGrid.runtime.bubbleNameSprites.FindIndex(a => a == MovingBubble.lastMatName);
                         if (ind != -1)
                         {
                             effectColor = CellGrid.runtime.bubbleMaterialsColors[ind];
                         }
-                        myObject.GetComponent<UILabel>().effectColor = effectColor;  
+                        bonusPopup.GetComponent<UILabel>().effectColor = effectColor;  
                     }
                    
                     maxPuppingSequence = Mathf.Max(maxPuppingSequence, puppingSequence);
@@ -581,14 +581,14 @@ public class GameController : MonoBehaviour
 
                     if (!isLoose)
                     {
-                        foreach (var a in grid.bubbles)
+                        foreach (var row in grid.bubbles)
                         {
-                            foreach (var d in a)
+                            foreach (var bubble in row)
                             {
-                                if (d != null)
+                                if (bubble != null)
                                 {
-                                    d.isDropped = true;
-                                    d.simularDestroy();
+                                    bubble.isDropped = true;
+                                    bubble.simularDestroy();
                                 }
                             }
                         }
@@ -619,8 +619,7 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            var fb = FindObjectOfType(typeof(FallingBubble));
-            if (fb == null)
+            if (FindObjectOfType(typeof(FallingBubble)) == null)
             {
                 if (curLvl.buyedBoosts.Any(a => a.type == BoostInfo.Type.B_DOUBLE_SCORE))
                 {
@@ -701,14 +700,14 @@ public class GameController : MonoBehaviour
         }
 
         Vector3 globalMouse = Input.mousePosition;
-        Vector3 modelMouse = Lemur.runtime.bubblePoint_physics.transform.position + new Vector3(0f, 0f, -0.1f);
-        modelMouse.z = 0;
+        Vector3 launchPos = Lemur.runtime.bubblePoint_physics.transform.position + new Vector3(0f, 0f, -0.1f);
+        launchPos.z = 0;
         globalMouse.z = 10; //Distance From camera
         globalMouse = Camera.main.ScreenToWorldPoint(globalMouse);
-        var dir = globalMouse - modelMouse;
+        var dir = globalMouse - launchPos;
         dir.z = 0f;
 
-        var start = modelMouse;
+        var start = launchPos;
 
         string waypointSpriteName = waypointsSpriteNames.FirstOrDefault(a => a == "waypoint_" + curMovingBubble.GetComponent<UISprite>().spriteName);
 
@@ -805,7 +804,7 @@ public class GameController : MonoBehaviour
         verticalPoint.y = (linePoint2.y - linePoint1.y) * (verticalPoint.x - linePoint1.x) / (linePoint2.x - linePoint1.x) + linePoint1.y;
 
         needVector = -sphereCenter + verticalPoint;
-        needVector = sphereCenter + needVector.normalized * 0.5f;
+        needVector = sphereCenter + needVector.normalized * radius;
 
         Debug.DrawLine(sphereCenter, verticalPoint, Color.yellow);
         Debug.DrawLine(sphereCenter, needVector, Color.black);
@@ -1022,9 +1021,8 @@ public class GameController : MonoBehaviour
 
     public void addBoost(int boostId, out bool mustRemoveBoostFromPanel)
     {
-        if (boostId == 10)
+        if (boostId == (int)BoostInfo.Type.B_UNDO)
         {
-            //Extra Shot
             grid.clearGrid();
 
             restoreState(savedStates.Pop());
@@ -1034,36 +1032,36 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        BoostInfo curBoost = curLvl.staticInfo.boosts.FirstOrDefault(a => (int) a.type == boostId);
+        BoostInfo boughtBoost = curLvl.staticInfo.boosts.FirstOrDefault(a => (int) a.type == boostId);
 
-        if (curBoost.type == BoostInfo.Type.B_ANTI_BATS ||
-            curBoost.type == BoostInfo.Type.B_3_BUBBLE_SWAP ||
-            curBoost.type == BoostInfo.Type.B_DOUBLE_SCORE || curBoost.type == 0)
+        if (boughtBoost.type == BoostInfo.Type.B_ANTI_BATS ||
+            boughtBoost.type == BoostInfo.Type.B_3_BUBBLE_SWAP ||
+            boughtBoost.type == BoostInfo.Type.B_DOUBLE_SCORE || boughtBoost.type == BoostInfo.Type.B_LONG_LINE)
         {
-            if (curBoost.type == 0)
+            if (boughtBoost.type == BoostInfo.Type.B_LONG_LINE)
             {
                 maxWayPointscount = 30;
             }
-            curLvl.buyedBoosts.Add(curBoost);
+            curLvl.buyedBoosts.Add(boughtBoost);
             mustRemoveBoostFromPanel = true;
         }
         else
         {
-            if (curBoost.type == BoostInfo.Type.B_RAINBOW_BUBBLE)
+            if (boughtBoost.type == BoostInfo.Type.B_RAINBOW_BUBBLE)
             {
                 availableBubbles += 8;
             }
             else
             {
-                boostQueue.Add(curBoost);
-                boostQueue.Add(curBoost);
+                boostQueue.Add(boughtBoost);
+                boostQueue.Add(boughtBoost);
 
                 int lastBoostInd = ballsSpriteNameQueue.FindLastIndex(a => a.Contains("boost_"));
-                ballsSpriteNameQueue.Insert(lastBoostInd + 1, boostsMaterials[(int)curBoost.type]);
+                ballsSpriteNameQueue.Insert(lastBoostInd + 1, boostsMaterials[(int)boughtBoost.type]);
                 if (ballsSpriteNameQueue.Count > lastBoostInd + 2)
                     ballsSpriteNameQueue.RemoveAt(lastBoostInd + 2);
 
-                ballsSpriteNameQueue.Insert(lastBoostInd + 2, boostsMaterials[(int)curBoost.type]);
+                ballsSpriteNameQueue.Insert(lastBoostInd + 2, boostsMaterials[(int)boughtBoost.type]);
                 if (ballsSpriteNameQueue.Count > lastBoostInd + 3)
                     ballsSpriteNameQueue.RemoveAt(lastBoostInd + 3);
 

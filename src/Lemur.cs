@@ -91,10 +91,10 @@ public class Lemur : MonoBehaviour
 		if (_newMovingBubble != null || _forbidCreating == true) 
             return;
 		
-		int currentBubble = GameController.runtime.availableBubbles;
+		int availableBubbles = GameController.runtime.availableBubbles;
 		GameObject prefab = GameController.runtime.prefab_MovingBubble;
 
-		if (currentBubble > 0)
+		if (availableBubbles > 0)
 		{
 			_newMovingBubble = ((GameObject)Instantiate(prefab)).GetComponent<MovingBubble>();
             _newMovingBubble.gameObject.layer = LayerMask.NameToLayer("Default");
@@ -105,7 +105,7 @@ public class Lemur : MonoBehaviour
 			_newMovingBubble.transform.position = newPosition;
 		}
 
-		if (currentBubble > 1)
+		if (availableBubbles > 1)
 		{
 			Bird.runtime.bubble.SetActive(true);
 			Bird.runtime.bubble.GetComponent<UISprite>().spriteName = GameController.runtime.ballsSpriteNameQueue[1];

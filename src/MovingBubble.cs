@@ -55,10 +55,10 @@ public class MovingBubble : MonoBehaviour
 			particles = null;
 		}
 		if (GetComponent<UISprite>().spriteName == "boost_lava")
-			particles = GameController.runtime.boostsParticles[8];
+			particles = GameController.runtime.boostsParticles[(int)BoostInfo.Type.B_LAVA_BUBBLE];
 		
 		if (GetComponent<UISprite>().spriteName == "boost_matching")
-			particles = GameController.runtime.boostsParticles[5];
+			particles = GameController.runtime.boostsParticles[(int)BoostInfo.Type.B_MATCHING_BUBBLES];
 		
 		if (particles != null)
 		{

@@ -7,8 +7,8 @@ public class ScaleSplash : MonoBehaviour
 {
     private void Awake()
     {
-        float wFactor = Screen.width / ((float) 768);
-        float hFactor = Screen.height / ((float) 1024);
+        float wFactor = Screen.width / 768f;
+        float hFactor = Screen.height / 1024f;
         
         transform.localScale = Vector3.one * Mathf.Max(wFactor, hFactor);
     }
