@@ -158,9 +158,9 @@ public class AvatarsStorage {
 		File.WriteAllBytes(filePath, bytes);
 		
 		
-		byte[] bytes1 = me.avatar.EncodeToPNG();
-		string filePath1 = _prefixPath + "meAvatar";
-		File.WriteAllBytes(filePath1, bytes1);
+		byte[] avatarBytes = me.avatar.EncodeToPNG();
+		string avatarFilePath = _prefixPath + "meAvatar";
+		File.WriteAllBytes(avatarFilePath, avatarBytes);
 		
 	}
 	
@@ -186,9 +186,9 @@ public class AvatarsStorage {
 			string filePath = _prefixPath + "friends/" + item.id + "Info";
 			File.WriteAllBytes(filePath, bytes);
 			
-			byte[] bytes1 = item.avatar.EncodeToPNG();
-			string filePath1 = _prefixPath + "friends/" + item.id + "Avatar";
-			File.WriteAllBytes(filePath1, bytes1);
+			byte[] avatarBytes = item.avatar.EncodeToPNG();
+			string avatarFilePath = _prefixPath + "friends/" + item.id + "Avatar";
+			File.WriteAllBytes(avatarFilePath, avatarBytes);
 		}
 	}
 	

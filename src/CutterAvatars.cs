@@ -25,11 +25,11 @@ public class CutterAvatars : MonoBehaviour
 				float r = Mathf.Sqrt(x*x + y*y);
 				if(r > textureSize/2f)
 				{
-					Color black = new Color(0,0,0,0);
-					floatTexture.SetPixel(i, j, black);
-					floatTexture.SetPixel(i, textureSize-1-j, black);
-					floatTexture.SetPixel(textureSize-1-i, j, black);
-					floatTexture.SetPixel(textureSize-1-i, textureSize-1-j, black);
+					Color transparent = new Color(0,0,0,0);
+					floatTexture.SetPixel(i, j, transparent);
+					floatTexture.SetPixel(i, textureSize-1-j, transparent);
+					floatTexture.SetPixel(textureSize-1-i, j, transparent);
+					floatTexture.SetPixel(textureSize-1-i, textureSize-1-j, transparent);
 				}
 			}
 		}

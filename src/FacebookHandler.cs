@@ -138,13 +138,13 @@ public class FacebookHandler : Singleton<FacebookHandler>
         }
         else
         {
-            var temp = parseFriends(result.Text);
+            var parsedFriends = parseFriends(result.Text);
 
-            if(temp != null)
+            if(parsedFriends != null)
             {
                 // Replaces the list and starts the avatar chain at zero; an empty list finishes at
                 // once as a success.
-                _friends = temp;  
+                _friends = parsedFriends;  
                 _indexFriend = 0;
                 getFriendsAvatar(_indexFriend);
             }
@@ -233,27 +233,27 @@ public class FacebookHandler : Singleton<FacebookHandler>
             return -1;
         }
         
-        var temp1 = dataFriend["scores"] as Dictionary<string, object>;
+        var scores = dataFriend["scores"] as Dictionary<string, object>;
         
-        var temp3 = (List<object>)temp1["data"];
+        var scoreEntries = (List<object>)scores["data"];
         
         int score = -1;
         
-        foreach(var item in temp3)
+        foreach(var item in scoreEntries)
         {
-            var temp4 = item as Dictionary<string, object>;
+            var scoreEntry = item as Dictionary<string, object>;
             
-            if(temp4!=null)
+            if(scoreEntry!=null)
             {
-                if(temp4["application"] != null)
+                if(scoreEntry["application"] != null)
                 {
-                    var temp5 = temp4["application"] as Dictionary<string, object>;
+                    var application = scoreEntry["application"] as Dictionary<string, object>;
                     
-                    var appId = temp5["id"];
+                    var appId = application["id"];
                     
                     if(appId.ToString() == m_appId)
                     {
-                        score = int.Parse(temp4["score"].ToString());
+                        score = int.Parse(scoreEntry["score"].ToString());
                     }
                 }
             }
@@ -337,7 +337,7 @@ public class FacebookHandler : Singleton<FacebookHandler>
             return;
         }
         PlayerPrefs.SetInt("PostedMessage",1);
-        string userName = "Paradise Bubble Quest";
+        string linkName = "Paradise Bubble Quest";
         string postPhotoLink = "http://old.apps4all.ru/upload/iblock/ea9/1.PNG";
         
         string appLink;
@@ -351,7 +351,7 @@ public class FacebookHandler : Singleton<FacebookHandler>
         {
             appLink = "amazon.com/gp/mas/dl/android/" + GlobalConstants.BundleName;
         }   
-        FB.Feed(link: appLink, linkName: userName, picture: postPhotoLink);
+        FB.Feed(link: appLink, linkName: linkName, picture: postPhotoLink);
     }
     
     private void handlerPostMessage(string error, object result)

@@ -82,19 +82,19 @@ public class LeaderBoard : MonoBehaviour {
 
     private void showFriends()
     {
-        Dictionary<UserInformation, int> _scoreList = new Dictionary<UserInformation, int>(LeaderboardStorage.Instance.getFirstUserOnLevel(GlobalDataKeeper.runtime.selectedLevel.num - 1));
+        Dictionary<UserInformation, int> friendScores = new Dictionary<UserInformation, int>(LeaderboardStorage.Instance.getFirstUserOnLevel(GlobalDataKeeper.runtime.selectedLevel.num - 1));
 
-        int _maxScore = GlobalDataKeeper.runtime.selectedLevel.playerHighScore;
+        int playerScore = GlobalDataKeeper.runtime.selectedLevel.playerHighScore;
 
         int index = 0;
-        for (; index < 10 && _scoreList.Count > 0; ++index)
+        for (; index < 10 && friendScores.Count > 0; ++index)
         {
             addAvatar();
             LeaderBoard_Avatar avatar = _avatars[_avatars.Count - 1];
 
             int max = 0;
             UserInformation userInformation = new UserInformation();
-            foreach (KeyValuePair<UserInformation, int> key in _scoreList)
+            foreach (KeyValuePair<UserInformation, int> key in friendScores)
             {
                 if (max < key.Value)
                 {
@@ -103,10 +103,10 @@ public class LeaderBoard : MonoBehaviour {
                 }
             }
 
-            if (_maxScore > max)
+            if (playerScore > max)
             {
                 avatar.score.color = Color.yellow;
-                avatar.score.text = _maxScore.ToString();
+                avatar.score.text = playerScore.ToString();
 
                 if (WinMap.runtime.playerAvatar != null)
                 {
@@ -127,7 +127,7 @@ public class LeaderBoard : MonoBehaviour {
                     avatar.picture.gameObject.SetActive(false);
                 }
 
-                _maxScore = -1;
+                playerScore = -1;
             }
             else
             {
@@ -152,15 +152,15 @@ public class LeaderBoard : MonoBehaviour {
 
                 avatar.picture.gameObject.SetActive(false);
 
-                _scoreList.Remove(userInformation);
+                friendScores.Remove(userInformation);
             }
         }
-        if (_maxScore > 0 && index != 10)
+        if (playerScore > 0 && index != 10)
         {
             addAvatar();
             LeaderBoard_Avatar avatar = _avatars[_avatars.Count - 1];
             avatar.score.color = Color.yellow;
-            avatar.score.text = _maxScore.ToString();
+            avatar.score.text = playerScore.ToString();
 
             if (WinMap.runtime.playerAvatar != null)
             {

@@ -75,10 +75,10 @@ public class LeaderboardHandler : Singleton<LeaderboardHandler>
             ++i;
         }
 
-      string query2 = "{\"type\":\"put\",\"values\":{\"id\":\"" + AvatarsStorage.Instance.me.id + "\",\"data\":[" + ReturnStringFromArrayInt(levelsHighScore) + "]}}";
+      string query = "{\"type\":\"put\",\"values\":{\"id\":\"" + AvatarsStorage.Instance.me.id + "\",\"data\":[" + ReturnStringFromArrayInt(levelsHighScore) + "]}}";
 
         JSONControll controller = JSONControll.creatJsonController();
-        controller.POST(query2, uploadMeSuccess, uploadMeFailed);
+        controller.POST(query, uploadMeSuccess, uploadMeFailed);
     }
 
     private void uploadMeSuccess(string answer)

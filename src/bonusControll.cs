@@ -15,11 +15,11 @@ public class bonusControll : MonoBehaviour {
 	}
 
 	public static void addFirstFacebookBonus(){
-		int startGemsBonus = PlayerPrefs.GetInt("firstGemsFacebookBonus",40);
+		int facebookGemsBonus = PlayerPrefs.GetInt("firstGemsFacebookBonus",40);
 		
-		if(startGemsBonus != 0){
+		if(facebookGemsBonus != 0){
 			PlayerPrefs.SetInt("firstGemsFacebookBonus", 0);
-			GlobalDataKeeper.runtime.gems += startGemsBonus;
+			GlobalDataKeeper.runtime.gems += facebookGemsBonus;
 			PlayerPrefs.SetInt("gems", GlobalDataKeeper.runtime.gems);
 			PlayerPrefs.Save();
 		}
