@@ -65,7 +65,7 @@ public class BoostBtn : MonoBehaviour
 
 	void InitBoostBtn()
 	{
-		// The three name blocks do the same setup, and any currency other than BANAN shows the
+		// The three name blocks do the same setup, and any currency other than Bananas shows the
 		// pearl icon.
 		if (transform.name == "boost_1") {
 			if (_curBoostInfo != null) {

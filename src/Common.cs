@@ -69,10 +69,10 @@ public class Common
 					info.height = int.Parse(reader.GetAttribute("rowsCount"));
 					for (int i = 0; i < info.height; ++i)
 					{
-						List<int> str = new List<int> ();
-						info.bubblesField.Add (str);
+						List<int> row = new List<int> ();
+						info.bubblesField.Add (row);
 						for (int j = 0; j < info.width; ++j)
-							str.Add(-1);
+							row.Add(-1);
 					}
 					info.bubblesCount = int.Parse(reader.GetAttribute("birdsCount"));
 					if (info.bubblesCount == 0)

@@ -237,8 +237,8 @@ public class GlobalDataKeeper : MonoBehaviour {
         this.updatesZipFilePath = Application.persistentDataPath + "/zip/levels.zip";
         if (!Directory.Exists(updatesDirectory)) Directory.CreateDirectory(updatesDirectory);
         else {
-            var dirInfo = Directory.GetFiles(updatesDirectory);
-            foreach (var f in dirInfo) {
+            var files = Directory.GetFiles(updatesDirectory);
+            foreach (var f in files) {
                 if (Path.GetExtension(f) != ".xml") {
                     try {
                         File.Delete(f);
@@ -314,8 +314,8 @@ public class GlobalDataKeeper : MonoBehaviour {
         }
         
         while ((theEntry = s.GetNextEntry()) != null) {
-            var directoryName = Path.GetFileName(theEntry.Name);
-            if (directoryName != string.Empty) {
+            var fileName = Path.GetFileName(theEntry.Name);
+            if (fileName != string.Empty) {
                 var targetPath = Path.GetFullPath(updatesDirectory + theEntry.Name.Replace("level", "Level").Replace("_",string.Empty).Replace("Level","Level_"));
                 if (!targetPath.StartsWith(baseDirectory, StringComparison.Ordinal)) {
                     continue;
@@ -392,8 +392,8 @@ public class GlobalDataKeeper : MonoBehaviour {
 
         bonusControll.addFirstStartingBonus();
 
-		int dbgLevelToPlay = PlayerPrefs.GetInt("levelToPlay",1);
-		int dbgLastPlayedLevel = PlayerPrefs.GetInt("lastPlayedLevel",1);
+		int savedLevelToPlay = PlayerPrefs.GetInt("levelToPlay",1);
+		int savedLastPlayedLevel = PlayerPrefs.GetInt("lastPlayedLevel",1);
 
 		for (int i = 0; i < lvlsCount; i++) {
 			LevelInfo curLevel = new LevelInfo();
@@ -425,8 +425,8 @@ public class GlobalDataKeeper : MonoBehaviour {
 			levels.Add(curLevel);
 		}
 
-		lastPlayedLevel = levels[dbgLastPlayedLevel-1];
-		levelToPlay 	= levels[dbgLevelToPlay-1];
+		lastPlayedLevel = levels[savedLastPlayedLevel-1];
+		levelToPlay 	= levels[savedLevelToPlay-1];
         bananas = PlayerPrefs.GetInt("bananas");
         gems = PlayerPrefs.GetInt("gems");
 

@@ -388,8 +388,7 @@ public class Wheel : MonoBehaviour {
 
     public void onBuyBoost(BoostInfo info) {
         bool successAdd;
-        int type = (int)info.type;
-        GameController.runtime.addBoost(type, out successAdd);
+        GameController.runtime.addBoost((int)info.type, out successAdd);
 
         Singleton<FlurryHandler>.Instance.BuyBoost(info.type, "GameScreen");
 

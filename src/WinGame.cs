@@ -75,7 +75,7 @@ public class WinGame : BaseWindow
         {
             if (!goalInfo_GO.activeSelf)
             {
-                if (GlobalDataKeeper.runtime.selectedLevel.staticInfo.goal.type != 0 
+                if (GlobalDataKeeper.runtime.selectedLevel.staticInfo.goal.type != GoalInfo.Type.None 
                     && !GlobalDataKeeper.runtime.selectedLevel.staticInfo.goal.isCompleted && Tutorial.runtime == null)
                 {
                     goalInfo_GO.SetActive(true);

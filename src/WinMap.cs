@@ -354,9 +354,9 @@ public class WinMap : BaseWindow
                 playerAvatarGO.transform.localScale = Vector3.one;
                 playerAvatarGO.transform.localPosition = new Vector3(0, 0, -5);
                 playerAvatarGO.transform.FindChild("bg").gameObject.SetActive(true);
-                UITexture a = playerAvatarGO.transform.FindChild("bg").GetComponent<UITexture>();
-                a.mainTexture = playerAvatarBG;
-                a.transform.localScale = bg_scale;
+                UITexture bgTexture = playerAvatarGO.transform.FindChild("bg").GetComponent<UITexture>();
+                bgTexture.mainTexture = playerAvatarBG;
+                bgTexture.transform.localScale = bg_scale;
                 playerAvatarGO.transform.FindChild("avatar").GetComponent<UITexture>().transform.localScale = bg_scale * 0.8f;
                 playerAvatarGO.transform.FindChild("bg").localPosition = new Vector3(0,0,-2);
                 playerAvatarGO.transform.FindChild("avatar").localPosition = new Vector3(0, 0, -3);

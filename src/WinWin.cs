@@ -155,7 +155,7 @@ public class WinWin : BaseWindow
 		    lbl_energy.text = rewardEnergy == 0 ? "-1" : rewardEnergy.ToString();
 
 			
-			if (curLvl.num >= 50)
+			if (curLvl.num >= GlobalDataKeeper.qtyPossibleLevels)
 				btnNext.SetActive(false);
 		}
 

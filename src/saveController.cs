@@ -63,7 +63,7 @@ public class saveController {
                 int localScore = GlobalDataKeeper.runtime.levels[i].playerHighScore;
                 int remoteScore = result[AvatarsStorage.Instance.me.id][i];
                 if(localScore < remoteScore){
-                    for (int j=0; j<50; j++) {
+                    for (int j=0; j<GlobalDataKeeper.qtyPossibleLevels; j++) {
                         LevelInfo curLevel = GlobalDataKeeper.runtime.levels[j];
                         GlobalDataKeeper.runtime.addPlayerHighscore(curLevel, result[AvatarsStorage.Instance.me.id][j]);
                         // The last star entry in list order whose threshold is met sets

@@ -328,27 +328,27 @@ namespace com.daltarix.madagascar.flurry
 
 		public void EventPlayedLevel(string nameEvent, int gainedBananas){
 
-			int NumOfLvl = GetNumOfLvl(GlobalDataKeeper.runtime.lastPlayedLevel.num);
+			int goalIndex = GetNumOfLvl(GlobalDataKeeper.runtime.lastPlayedLevel.num);
 
-			if(NumOfLvl != 0){
+			if(goalIndex != 0){
 
-			int NumAttempt = NumOfLvlForGoals [NumOfLvl - 1];
+			int goalLevelNum = NumOfLvlForGoals [goalIndex - 1];
 
 
 
 			if(IsAttemptGoals){
 
-				if(!PlayerPrefs.HasKey("GetGoal_complete_" + NumAttempt.ToString())){
+				if(!PlayerPrefs.HasKey("GetGoal_complete_" + goalLevelNum.ToString())){
 				
-				PlayerPrefs.SetInt("Attempt_Goal_" + NumAttempt.ToString() , 1 + PlayerPrefs.GetInt("Attempt_Goal_" + NumAttempt.ToString()));
+				PlayerPrefs.SetInt("Attempt_Goal_" + goalLevelNum.ToString() , 1 + PlayerPrefs.GetInt("Attempt_Goal_" + goalLevelNum.ToString()));
 
 				}
 				
 			}else{
 				
-				if(!PlayerPrefs.HasKey("GetGoal_complete_" + NumAttempt.ToString())){
+				if(!PlayerPrefs.HasKey("GetGoal_complete_" + goalLevelNum.ToString())){
 					
-				PlayerPrefs.SetInt("GetGoal_complete_" + NumAttempt.ToString() , 0);
+				PlayerPrefs.SetInt("GetGoal_complete_" + goalLevelNum.ToString() , 0);
 					
 				}
 			}
@@ -529,11 +529,11 @@ namespace com.daltarix.madagascar.flurry
 
 		public void BuyEnergy(){
 
-			int pets_count = 5 - GlobalDataKeeper.runtime.energy;
+			int refillCount = 5 - GlobalDataKeeper.runtime.energy;
 
 
 			string [] param_value =  {	GlobalDataKeeper.runtime.bananas.ToString(),GlobalDataKeeper.runtime.gems.ToString(),GlobalDataKeeper.runtime.levelToPlay.num.ToString(), 
-				GlobalDataKeeper.runtime.TimeSpendFirstAwakeGame.GetMinutes().ToString(),pets_count.ToString()
+				GlobalDataKeeper.runtime.TimeSpendFirstAwakeGame.GetMinutes().ToString(),refillCount.ToString()
 			};
 			
 			Singleton<FlurryHandler>.Instance.Buy_energy (param_value);
@@ -666,10 +666,10 @@ namespace com.daltarix.madagascar.flurry
 		public void GetChestCompleted(){
 		
 			PlayerPrefs.SetInt ("Num_of_chest", 1 + PlayerPrefs.GetInt ("Num_of_chest"));
-			string VP = PlayerPrefs.GetString ("SequenceOfGoal");
+			string goalSequence = PlayerPrefs.GetString ("SequenceOfGoal");
 
 			string [] param = {GlobalDataKeeper.runtime.bananas.ToString(), GlobalDataKeeper.runtime.gems.ToString(),GlobalDataKeeper.runtime.energy.ToString(), GlobalDataKeeper.runtime.levelToPlay.num.ToString(),
-				VP}; 
+				goalSequence}; 
 
 			Singleton<FlurryHandler>.Instance.Chest_clamed (PlayerPrefs.GetInt ("Num_of_chest"), param);
 
