@@ -541,7 +541,7 @@ namespace com.daltarix.madagascar.flurry
 
 		}
 
-		public void TatJoy(int points){
+		public void Tapjoy(int points){
 			
 			string [] param_value =  {	GlobalDataKeeper.runtime.gems.ToString(),GlobalDataKeeper.runtime.levelToPlay.num.ToString(),GlobalDataKeeper.runtime.TimeSpendFirstAwakeGame.GetMinutes().ToString(),
 				points.ToString()

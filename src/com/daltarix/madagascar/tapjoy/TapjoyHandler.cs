@@ -88,7 +88,7 @@ public class TapjoyHandler : Singleton<TapjoyHandler>
 	
 	public void HandleTapPointsEarned(int points)
 	{
-        FlurryHandler.Instance.TatJoy(points);
+        FlurryHandler.Instance.Tapjoy(points);
 		GlobalDataKeeper.runtime.gems += points;
 		PlayerPrefs.SetInt("gems", GlobalDataKeeper.runtime.gems);
 		PlayerPrefs.Save();
